@@ -1,0 +1,39 @@
+using UnityEngine;
+using System.Security.Cryptography;
+using System.Text;
+
+public class CryptString
+{
+	public void Encrypt(string secret, string content, string key)
+	{
+		var md5 = new MD5CryptoServiceProvider();
+		byte[] bytes = Encoding.UTF8.GetBytes(content);
+		var des = new TripleDESCryptoServiceProvider();
+		// The key is the 16-byte MD5 of the secret, so the same secret must be passed to Decrypt.
+		des.Key = md5.ComputeHash(Encoding.UTF8.GetBytes(secret));
+		// ECB mode uses no IV, so equal plaintext with the same secret gives equal output.
+		des.Mode = CipherMode.ECB;
+		ICryptoTransform encryptedResult = des.CreateEncryptor();
+		byte[] data = encryptedResult.TransformFinalBlock(bytes, 0, bytes.Length);
+		
+		string temp = System.Convert.ToBase64String(data, 0, data.Length);
+		// The ciphertext is stored as Base64 under the given key and nothing is returned.
+		PlayerPrefs.SetString(key, temp);
+	}
+	
+	public string Decrypt(string secret, string content)
+	{
+		var md5 = new MD5CryptoServiceProvider();
+		// Content must be the Base64 string written by Encrypt; a wrong secret or bad input throws
+		// here or at TransformFinalBlock.
+		byte[] bytes = System.Convert.FromBase64String(content);
+		var des = new TripleDESCryptoServiceProvider();
+		byte[] aik = md5.ComputeHash(Encoding.UTF8.GetBytes(secret));
+		des.Key = aik;
+		des.Mode = CipherMode.ECB;
+		
+		ICryptoTransform decryptedResult = des.CreateDecryptor();
+		byte[] data = decryptedResult.TransformFinalBlock(bytes, 0, bytes.Length);
+		return Encoding.UTF8.GetString(data);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Enemy : MonoBehaviour {
+
+	public float Movespeed;
+	public float Health;
+
+}
