@@ -37,3 +37,14 @@ public class CryptString
 		return Encoding.UTF8.GetString(data);
 	}
 }
+
+/// <summary>
+/// The save file's cipher: hands on to CryptString with the password as its secret.
+/// </summary>
+public static class StringCipher
+{
+	public static string Decrypt(string text, string password)
+	{
+		return new CryptString().Decrypt(password, text);
+	}
+}

@@ -1,12 +1,5 @@
 using UnityEngine;
 
-public enum Direction 
-{
-	Left,
-	Right,
-	Random
-}
-
 public class DynamicWater : MonoBehaviour {
 	
 	//State storage

@@ -75,6 +75,7 @@ public class GameUIController : MonoBehaviour {
     }
   }
     public void LoadMapScreen(){
+      GotoMenu();
     }
   #endregion
 
