@@ -64,6 +64,8 @@ namespace UnityEngine
 		/// <summary>Empties the scene, clock, input, pending invokes and registered scenes (tests share this state).</summary>
 		public static void Reset()
 		{
+			// The old scene's objects read as destroyed, so singletons that hold them (x != null) let go.
+			foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); doomed.Clear();
 			fixedClock = 0; inFrame = false;
 			Time.Reset(); Input.Reset(); Application.Reset(); Physics2D.Reset();

@@ -295,6 +295,8 @@ namespace UnityEngine
 					if (s.depth < -contactSlop) continue;
 					now.Add((a, b));
 					if (touching.Contains((a, b))) continue;
+					// A collider switched off by an earlier callback of this step gets no more messages.
+					if (!a.isActiveAndEnabled || !b.isActiveAndEnabled || a.destroyed || b.destroyed) continue;
 					if (a.isTrigger || b.isTrigger)
 					{
 						a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
