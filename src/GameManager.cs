@@ -1008,7 +1008,8 @@ public class GameManager
 	}
 
 	public void ResetUserData(){
-		// Only the file is deleted. Init then reloads PlayerPrefs first, if a save is there.
+		// The PlayerPrefs save and the file are both deleted, so Init loads the bundled default.
+		PlayerPrefs.DeleteKey (dataKey);
 		File.Delete (GAME_PATH);
 		// Init adds the Chartboost handlers again on top of the existing ones.
 		Init ();
