@@ -46,6 +46,16 @@ public abstract class UITest : GameTest
 	}
 
 	protected static void Press(KeyCode key) { Input.Press(key); Frames(1); }
+
+	/// <summary>Scenes as built: MainMenu (0), LoadingScreen (1), then each level id of the default data (2 to 43).</summary>
+	protected static void RegisterScenes(Action menu = null, Action loading = null, Action level = null)
+	{
+		Application.RegisterScene("MainMenu", menu);
+		Application.RegisterScene("LoadingScreen", loading);
+		for (int i = 0; i < 42; i++) Application.RegisterScene(Game.LoadLevelInfo(0, i).ID, level);
+	}
+
+	protected static void NoLives() { for (int i = 0; i < 5; i++) Game.ReduceLives(); }
 }
 
 public class MenuTests : UITest
@@ -178,7 +188,7 @@ public class MenuTests : UITest
 	[Fact]
 	public void OutOfLivesEffectFollowsTheLivesEachSecond()
 	{
-		for (int i = 0; i < 5; i++) Game.ReduceLives();
+		NoLives();
 		MainMenuController m = Menu();
 		Assert.True(m.outOfLivesEffect.activeSelf);
 		Game.AddLives(1);
