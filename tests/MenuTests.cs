@@ -7,10 +7,14 @@ using Xunit;
 
 public abstract class UITest : GameTest
 {
-	protected UITest()
+	// A game UI left from another test (its objects dropped by Engine.Reset, not destroyed) would stay the singleton.
+	protected UITest() { GameUIController.instance = null; }
+
+	public override void Dispose()
 	{
 		GameUIController.instance = null;
 		InternetReachabilityVerifier.Instance.status = InternetReachabilityVerifier.Status.Offline;
+		base.Dispose();
 	}
 
 	/// <summary>An inactive UI object (RectTransform) with the given components.</summary>
