@@ -911,7 +911,7 @@ public class GameManager
 	void didCompleteRewardedVideo(CBLocation location, int reward) {
 		// Audio is restored, since willDisplayVideo muted it.
 		AudioListener.volume = 1f;
-		// This needs Item to be set by BuyCurrency. The reward comes from the item count, not from
+		// This needs Item to be set by BuyCurrency or the end-of-lives panel. The reward comes from the item count, not from
 		// the reward value Chartboost passes in.
 		AddCurrency (Item.Count);
 		Item = null;
@@ -1008,9 +1008,11 @@ public class GameManager
 	}
 
 	public void ResetUserData(){
-		// Only the file is deleted. Init then reloads PlayerPrefs first, if a save is there.
+		// Both saves are deleted, so Init loads the bundled default.
 		File.Delete (GAME_PATH);
-		// Init adds the Chartboost handlers again on top of the existing ones.
+		PlayerPrefs.DeleteKey (dataKey);
+		// Init adds the Chartboost handlers again, so the existing ones are removed first.
+		RemoveHandlers ();
 		Init ();
 	}
 

@@ -11,6 +11,7 @@ public class Gameplay_EndOfLivesPanel : MonoBehaviour
     // show the reward video
     public void ShowRewardVideo()
     {
+        GameManager.Instance.Item = GameManager.Instance.GetCurrencyRewards(0);
         GameManager.Instance.ShowRewardVideo();
     }
 

@@ -6,6 +6,9 @@ public class PaymentManager : MonoBehaviour
 
     public static void init()
     {
+        // GameManager.ResetUserData runs init again, so the handlers are not added twice.
+        AndroidInAppPurchaseManager.ActionProductPurchased -= OnProductPurchased;
+        AndroidInAppPurchaseManager.ActionProductConsumed -= OnProductConsumed;
         AndroidInAppPurchaseManager.ActionProductPurchased += OnProductPurchased;
         AndroidInAppPurchaseManager.ActionProductConsumed += OnProductConsumed;
         AndroidInAppPurchaseManager.ActionBillingSetupFinished += OnBillingConnected;

@@ -108,6 +108,21 @@ public class ShopAndStoreTests : ProgressTest
 	}
 
 	[Fact]
+	public void APaidPurchaseAfterAResetOfTheDataPaysOnce()
+	{
+		ShopUIController shop = Shop();
+		Frames(2);
+		Game.ResetUserData();
+		Frames(2);
+
+		AndroidInAppPurchaseManager.PayPurchases = true;
+		shop.BuyCurrency(1);
+		Frames(3);
+
+		Assert.Equal(50000, Game.GetCurrency());
+	}
+
+	[Fact]
 	public void AnUnpaidPurchaseHidesTheProgressAndPaysNothing()
 	{
 		ShopUIController shop = Shop();
