@@ -15,7 +15,7 @@ public abstract class ProgressTest : GameTest
 	{
 		// GameManager's eager instance registers its handlers when the class is first touched; touch it before
 		// the first test clears the handlers, so that test runs with one GameManager's handlers as the others do.
-		string path = DataPath;
+		_ = DataPath;
 		RuntimeHelpers.RunClassConstructor(typeof(GameManager).TypeHandle);
 	}
 
