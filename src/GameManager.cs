@@ -911,7 +911,7 @@ public class GameManager
 	void didCompleteRewardedVideo(CBLocation location, int reward) {
 		// Audio is restored, since willDisplayVideo muted it.
 		AudioListener.volume = 1f;
-		// This needs Item to be set by BuyCurrency. The reward comes from the item count, not from
+		// This needs Item to be set by BuyCurrency or the end-of-lives panel. The reward comes from the item count, not from
 		// the reward value Chartboost passes in.
 		AddCurrency (Item.Count);
 		Item = null;
@@ -1008,10 +1008,11 @@ public class GameManager
 	}
 
 	public void ResetUserData(){
-		// The PlayerPrefs save and the file are both deleted, so Init loads the bundled default.
-		PlayerPrefs.DeleteKey (dataKey);
+		// Both saves are deleted, so Init loads the bundled default.
 		File.Delete (GAME_PATH);
-		// Init adds the Chartboost handlers again on top of the existing ones.
+		PlayerPrefs.DeleteKey (dataKey);
+		// Init adds the Chartboost handlers again, so the existing ones are removed first.
+		RemoveHandlers ();
 		Init ();
 	}
 

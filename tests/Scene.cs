@@ -14,6 +14,9 @@ public abstract class GameTest : IDisposable
 	static GameTest()
 	{
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+		// GameManager's eager instance registers its handlers when the class is first used: do it now, before the
+		// first test clears the handlers, so every test runs with one GameManager's handlers.
+		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GameManager).TypeHandle);
 	}
 
 	protected GameTest()
