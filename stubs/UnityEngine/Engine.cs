@@ -50,7 +50,9 @@ namespace UnityEngine
 			RunInvokes();
 			RunCoroutines();
 			Broadcast("LateUpdate");
-			FrameEnd?.Invoke();
+			// A handler's exception (game code answering a service) is logged, as Unity logs it, and the frame goes on.
+			foreach (Action end in FrameEnd?.GetInvocationList() ?? new Delegate[0])
+				try { end(); } catch (Exception e) { Debug.LogException(e); }
 			EndFrame();
 			inFrame = false;
 		}
