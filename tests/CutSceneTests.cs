@@ -63,6 +63,7 @@ public class CutSceneTests : StageTest
 		Assert.Same(intro.jd_head_sprites[2], intro.frame_9_head.sprite);
 		Assert.Equal(340f, intro.frame_6_bone_wing.eulerAngles.z, 2);
 		Assert.Equal(new Vector2(0, -200), intro.frame_7_shadow.anchoredPosition);
+		Assert.NotEqual(Vector2.zero, intro.frame_6_jd.anchoredPosition); // shaken
 		Assert.Equal(1f, intro.frame_3_portrait.GetComponent<Image>().color.a);
 		Assert.Equal("CutScene", Application.loadedLevelName);
 		Engine.Run(1.5f, 0.05f);
@@ -112,5 +113,88 @@ public class CutSceneTests : StageTest
 		Engine.Run(0.6f);
 		Assert.Equal(opened ?? "CutScene", Application.loadedLevelName);
 		Assert.Equal(opened == null, skipText.activeSelf);
+	}
+
+	static BossIntroTweener Banner(Transform parent, float startDelay, float[] speeds, params Vector3[] path)
+	{
+		GameObject g = Ui("Banner", parent, typeof(BossIntroTweener));
+		BossIntroTweener b = g.GetComponent<BossIntroTweener>();
+		b.speed = 0.5f;
+		b.startDelay = startDelay;
+		b.stepDelay = 0.2f;
+		b.targetPath = path;
+		b.variableStepSpeeds = speeds;
+		b.variableEaseTypes = new[] { LeanTweenType.easeOutBack, LeanTweenType.easeInQuad }.Take(speeds.Length).ToArray();
+		g.SetActive(true);
+		return b;
+	}
+
+	static TweenOnPlay Button(Transform parent, bool ignoreTimeScale)
+	{
+		GameObject g = Ui("Button", parent, typeof(Image), typeof(TweenOnPlay));
+		TweenOnPlay t = g.GetComponent<TweenOnPlay>();
+		t.startColor = Color.clear;
+		t.targetColor = Color.white;
+		t.time = 1f;
+		t.ignoreTimeScale = ignoreTimeScale;
+		g.SetActive(true);
+		return t;
+	}
+
+	[Fact]
+	public void BossBannersAndButtonBatchRunInRealTimeUnlessScaled()
+	{
+		GameObject intro = Ui("BossIntro", null, typeof(BossTweenController));
+		BossIntroTweener a = Banner(intro.transform, 0.5f, new float[0], new Vector3(0, 100, 0), Vector3.zero);
+		BossIntroTweener b = Banner(intro.transform, 0f, new[] { 1f }, new Vector3(50, 0, 0));
+		intro.GetComponent<BossTweenController>().tweens = new[] { a, b };
+		GameObject panel = Ui("Buttons", null, typeof(BatchTweener));
+		TweenOnPlay real = Button(panel.transform, true), scaled = Button(panel.transform, false);
+		panel.GetComponent<BatchTweener>().tweens = new[] { real, scaled };
+		panel.SetActive(true);
+		Time.timeScale = 0f;
+		intro.SetActive(true);
+		Frames(1);
+		panel.GetComponent<BatchTweener>().TweenBatch();
+		Engine.Run(1.05f);
+		Assert.Equal(new Vector2(0, 100), Rt(a.gameObject).anchoredPosition);
+		Assert.Equal(new Vector2(50, 0), Rt(b.gameObject).anchoredPosition);
+		Assert.Equal(Color.white, real.GetComponent<Image>().color);
+		Assert.Equal(Color.clear, scaled.GetComponent<Image>().color);
+		Engine.Run(0.8f);
+		Assert.Equal(Vector2.zero, Rt(a.gameObject).anchoredPosition);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void OnEnableTweensMoveFadeOnceAndPingPongTextColour()
+	{
+		GameObject fade = Ui("Fade", null, typeof(Image), typeof(FadeOnEnable));
+		FadeOnEnable f = fade.GetComponent<FadeOnEnable>();
+		f.trigger = true;
+		GameObject label = Ui("Label", null, typeof(Text), typeof(TweenOnEnable));
+		label.GetComponent<TweenOnEnable>().target = new Vector2(0, -100);
+		GameObject blink = Ui("Blink", null, typeof(Text), typeof(TweenOnEnable));
+		TweenOnEnable t = blink.GetComponent<TweenOnEnable>();
+		t.type = TweenOnEnableType.TextColor;
+		t.startColor = Color.white;
+		t.targetColor = Color.red;
+		t.time = 0.5f;
+		foreach (GameObject g in new[] { fade, label, blink }) g.SetActive(true);
+		Frames(30);
+		Assert.Equal(Color.red, blink.GetComponent<Text>().color);
+		Assert.Equal(0f, fade.GetComponent<Image>().color.a);
+		Frames(30);
+		Assert.Equal(Color.white, blink.GetComponent<Text>().color);
+		Assert.Equal(new Vector2(0, -100), Rt(label).anchoredPosition);
+		Assert.False(fade.activeSelf);
+		fade.SetActive(true); // the trigger was used up
+		Frames(40);
+		Assert.True(fade.activeSelf);
+		Assert.Equal(0f, fade.GetComponent<Image>().color.a);
+		f.FadeOut();
+		Frames(40);
+		Assert.True(fade.activeSelf);
+		Assert.Equal(1f, fade.GetComponent<Image>().color.a);
 	}
 }

@@ -49,6 +49,7 @@ public abstract class StageTest : GameTest
 		g.GetComponent<Rigidbody2D>().gravityScale = 0f;
 		PlayerController pc = g.GetComponent<PlayerController>();
 		pc.enabled = false;
+		g.GetComponent<SpriteRenderer>().enabled = false; // hidden until Spawn, as its Start leaves it
 		pc.maxSpeed = 5f;
 		pc.runAudio = g.GetComponent<AudioSource>();
 		pc.tutorialUI = tutorialUI;

@@ -132,7 +132,7 @@ public static class LeanTween
 				if (t.passed >= t.time - 1e-4f) { t.apply(Ease(t.ease, 1f)); Finish(t); }
 				else t.apply(Ease(t.ease, t.passed / t.time));
 			}
-			catch { Finish(t); throw; }
+			catch (Exception e) { Finish(t); Debug.LogException(e); } // a game callback's fault is logged, as Unity does
 		}
 	}
 
