@@ -99,7 +99,7 @@ public class CutSceneTests : StageTest
 	[InlineData(false, 2.5f, 5, null)]
 	[InlineData(true, 1f, 5, "MainMenu")]
 	[InlineData(true, 2.5f, 5, null)]
-	public void SecondTapWithinTwoSecondsSkips(bool ending, float gap, int lives, string opened)
+	public void SecondTapSkipsOnlyWithinTwoSeconds(bool ending, float gap, int lives, string opened)
 	{
 		Scenes();
 		Game.SetCurrentLevel(0, ending ? 40 : 0);
