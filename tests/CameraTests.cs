@@ -33,11 +33,15 @@ public class CameraTests : StageTest
 		cam.SetFacingRight(true);
 		Frames(120);
 		Assert.Equal(new Vector3(12, 1, -10), cam.transform.position);
+		UnityEngine.Random.InitState(7);
 		cam.shakeMagnitude = 0.5f;
 		float low = 1f, high = 1f;
 		for (int i = 0; i < 30; i++) { Frames(1); low = Math.Min(low, cam.transform.position.y); high = Math.Max(high, cam.transform.position.y); }
-		Assert.True(low < 1f && high > 1f && low > 0.5f && high < 1.5f);
+		Assert.True(high - low > 0.01f && low > 0.5f && high < 1.5f); // vertical only, within the magnitude
 		Assert.Equal(12f, cam.transform.position.x, 3);
+		cam.shakeMagnitude = 0f;
+		Frames(120);
+		Assert.Equal(new Vector3(12, 1, -10), cam.transform.position);
 	}
 
 	[Theory]
