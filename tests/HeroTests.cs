@@ -50,4 +50,105 @@ public class HeroTests : GameTest
 		Assert.True(l.hero.invincible);
 		Assert.Empty(Debug.errors);
 	}
+
+	static void Tap() { ClickAt(Vector3.zero); Frames(1); }
+
+	[Fact]
+	public void JumpsOnTheGroundAndOnceMoreInTheAirOnly()
+	{
+		Level l = Build();
+		Frames(2);
+		Tap();
+		Assert.Equal(12f, l.body.velocity.y, 3);
+		Frames(5);
+		Tap();
+		Assert.Equal(12f, l.body.velocity.y, 3);
+		Frames(5);
+		Tap();
+		Assert.InRange(l.body.velocity.y, 0f, 11f);
+		Assert.True(Until(() => l.hero.grounded));
+		Tap();
+		Assert.Equal(12f, l.body.velocity.y, 3);
+	}
+
+	[Fact]
+	public void WallJumpLeapsAwayFromTheWallTheHeroClingsTo()
+	{
+		Level l = Build();
+		Box("Wall", "Ground", new Vector3(4, 5), new Vector2(2, 10));
+		Frames(2);
+		Tap();
+		Assert.True(Until(() => !l.facingRight));
+		Assert.True(l.pos.y > 1.5f);
+		Frames(3);
+		Assert.Equal(0f, l.body.velocity.x);
+		Assert.InRange(l.body.velocity.y, -0.6f, 0f);
+		Tap();
+		Assert.Equal(-5f, l.body.velocity.x, 3);
+		Assert.Equal(12f, l.body.velocity.y, 3);
+		Assert.Contains("JumpAndFall", l.anim.played);
+	}
+
+	[Theory, InlineData(false), InlineData(true)]
+	public void GlideCapsTheFallUntilLanding(bool swipe)
+	{
+		Level l = Build();
+		Frames(2);
+		Input.Press(KeyCode.F);
+		Frames(1);
+		Assert.False(l.hero.glideAudio.isPlaying);
+		Tap();
+		Assert.True(Until(() => l.body.velocity.y < 0));
+		if (swipe) Swipe(new Vector2(640, 400), new Vector2(640, 300));
+		else { Input.Press(KeyCode.F); Frames(1); }
+		Assert.True(l.hero.glideAudio.isPlaying && l.hero.glideParticles.isPlaying && l.anim.GetBool("Glide"));
+		Frames(12);
+		Assert.InRange(l.body.velocity.y, -3f, -1f);
+		Assert.True(Until(() => l.hero.grounded));
+		Frames(1);
+		Assert.False(l.hero.glideAudio.isPlaying || l.anim.GetBool("Glide"));
+	}
+
+	[Theory, InlineData("D", 1), InlineData("A", -1), InlineData("swipe", 1)]
+	public void DashStopsShortOfAnObstacleInItsPath(string input, int side)
+	{
+		Level l = Build();
+		Box("WallRight", "Ground", new Vector3(4, 2), new Vector2(2, 4));
+		Box("WallLeft", "Ground", new Vector3(-4, 2), new Vector2(2, 4));
+		Frames(2);
+		if (input == "swipe") Swipe(new Vector2(400, 360), new Vector2(600, 360));
+		else { Input.Press(input == "D" ? KeyCode.D : KeyCode.A); Frames(1); }
+		Assert.True(l.hero.pulling);
+		Assert.True(Until(() => !l.hero.pulling, 12));
+		Assert.InRange(l.pos.x * side, 2.25f, 2.5f);
+	}
+
+	[Fact]
+	public void DashLeavesFadingAfterImagesHasACooldownOnTheGaugeAndWaitsOutSlowMotion()
+	{
+		Level l = Build();
+		Frames(2);
+		Input.Press(KeyCode.D);
+		Frames(3);
+		DashAfterImage[] images = l.pool.GetComponentsInChildren<DashAfterImage>();
+		Assert.NotEmpty(images);
+		Assert.InRange(images[0].GetComponent<SpriteRenderer>().material.color.a, 0.01f, 0.99f);
+		Assert.InRange(l.ui.dashGauge.fillAmount, 0f, 0.05f);
+		Frames(40);
+		Assert.Empty(l.pool.GetComponentsInChildren<DashAfterImage>());
+		Assert.InRange(l.ui.dashGauge.fillAmount, 0.4f, 0.45f);
+		Input.Press(KeyCode.D);
+		Frames(1);
+		Assert.False(l.hero.pulling);
+		Assert.True(Until(() => l.ui.dashGauge.fillAmount == 1f, 60));
+		Assert.True(l.ui.dashParticles.isPlaying);
+		Input.Press(KeyCode.Space);
+		Frames(1);
+		Input.Press(KeyCode.D);
+		Frames(30);
+		Assert.True(l.hero.slowMotionOn);
+		Assert.False(l.hero.pulling);
+		Assert.True(Until(() => !l.hero.slowMotionOn));
+		Assert.True(l.hero.pulling);
+	}
 }
