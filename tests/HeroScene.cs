@@ -207,6 +207,6 @@ public static class HeroScene
 		return done();
 	}
 
-	/// <summary>Steps n frames of Dt.</summary>
-	public static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(Dt); }
+	/// <summary>Steps n frames of Dt (GameTest.Frames steps 1/60 s).</summary>
+	public static void Steps(int n) { for (int i = 0; i < n; i++) Engine.Step(Dt); }
 }

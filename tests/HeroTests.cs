@@ -19,7 +19,7 @@ public class HeroTests : GameTest
 		soul.GetComponent<CircleCollider2D>().isTrigger = true;
 		Wire(soul.AddComponent<Collectible_Soul>());
 		Box("EndCheckPoint", "Default", new Vector3(-5, 1.5f), new Vector2(0.5f, 3), true);
-		Frames(1);
+		Steps(1);
 		Assert.False(l.hero.GetComponent<SpriteRenderer>().enabled);
 		l.hero.Spawn();
 		Assert.True(l.hero.GetComponent<SpriteRenderer>().enabled);
@@ -29,7 +29,7 @@ public class HeroTests : GameTest
 		Assert.True(l.hero.readyToGo);
 		Assert.Equal("/1", l.ui.maxSoulsText.text);
 
-		Frames(5);
+		Steps(5);
 		Assert.Equal(5f, l.body.velocity.x, 3);
 		Assert.True(l.facingRight);
 		Assert.True(Until(() => l.body.velocity.x < 0));
@@ -51,19 +51,19 @@ public class HeroTests : GameTest
 		Assert.Empty(Debug.errors);
 	}
 
-	static void Tap() { ClickAt(Vector3.zero); Frames(1); }
+	static void Tap() { ClickAt(Vector3.zero); Steps(1); }
 
 	[Fact]
 	public void JumpsOnTheGroundAndOnceMoreInTheAirOnly()
 	{
 		Level l = Build();
-		Frames(2);
+		Steps(2);
 		Tap();
 		Assert.Equal(12f, l.body.velocity.y, 3);
-		Frames(5);
+		Steps(5);
 		Tap();
 		Assert.Equal(12f, l.body.velocity.y, 3);
-		Frames(5);
+		Steps(5);
 		Tap();
 		Assert.InRange(l.body.velocity.y, 0f, 11f);
 		Assert.True(Until(() => l.hero.grounded));
@@ -76,11 +76,11 @@ public class HeroTests : GameTest
 	{
 		Level l = Build();
 		Box("Wall", "Ground", new Vector3(4, 5), new Vector2(2, 10));
-		Frames(2);
+		Steps(2);
 		Tap();
 		Assert.True(Until(() => !l.facingRight));
 		Assert.True(l.pos.y > 1.5f);
-		Frames(3);
+		Steps(3);
 		Assert.Equal(0f, l.body.velocity.x);
 		Assert.InRange(l.body.velocity.y, -0.6f, 0f);
 		Tap();
@@ -93,19 +93,19 @@ public class HeroTests : GameTest
 	public void GlideCapsTheFallUntilLanding(bool swipe)
 	{
 		Level l = Build();
-		Frames(2);
+		Steps(2);
 		Input.Press(KeyCode.F);
-		Frames(1);
+		Steps(1);
 		Assert.False(l.hero.glideAudio.isPlaying);
 		Tap();
 		Assert.True(Until(() => l.body.velocity.y < 0));
 		if (swipe) Swipe(new Vector2(640, 400), new Vector2(640, 300));
-		else { Input.Press(KeyCode.F); Frames(1); }
+		else { Input.Press(KeyCode.F); Steps(1); }
 		Assert.True(l.hero.glideAudio.isPlaying && l.hero.glideParticles.isPlaying && l.anim.GetBool("Glide"));
-		Frames(12);
+		Steps(12);
 		Assert.InRange(l.body.velocity.y, -3f, -1f);
 		Assert.True(Until(() => l.hero.grounded));
-		Frames(1);
+		Steps(1);
 		Assert.False(l.hero.glideAudio.isPlaying || l.anim.GetBool("Glide"));
 	}
 
@@ -115,9 +115,9 @@ public class HeroTests : GameTest
 		Level l = Build();
 		Box("WallRight", "Ground", new Vector3(4, 2), new Vector2(2, 4));
 		Box("WallLeft", "Ground", new Vector3(-4, 2), new Vector2(2, 4));
-		Frames(2);
+		Steps(2);
 		if (input == "swipe") Swipe(new Vector2(400, 360), new Vector2(600, 360));
-		else { Input.Press(input == "D" ? KeyCode.D : KeyCode.A); Frames(1); }
+		else { Input.Press(input == "D" ? KeyCode.D : KeyCode.A); Steps(1); }
 		Assert.True(l.hero.pulling);
 		Assert.True(Until(() => !l.hero.pulling, 12));
 		Assert.InRange(l.pos.x * side, 2.25f, 2.5f);
@@ -127,28 +127,102 @@ public class HeroTests : GameTest
 	public void DashLeavesFadingAfterImagesHasACooldownOnTheGaugeAndWaitsOutSlowMotion()
 	{
 		Level l = Build();
-		Frames(2);
+		Steps(2);
 		Input.Press(KeyCode.D);
-		Frames(3);
+		Steps(3);
 		DashAfterImage[] images = l.pool.GetComponentsInChildren<DashAfterImage>();
 		Assert.NotEmpty(images);
 		Assert.InRange(images[0].GetComponent<SpriteRenderer>().material.color.a, 0.01f, 0.99f);
 		Assert.InRange(l.ui.dashGauge.fillAmount, 0f, 0.05f);
-		Frames(40);
+		Steps(40);
 		Assert.Empty(l.pool.GetComponentsInChildren<DashAfterImage>());
 		Assert.InRange(l.ui.dashGauge.fillAmount, 0.4f, 0.45f);
 		Input.Press(KeyCode.D);
-		Frames(1);
+		Steps(1);
 		Assert.False(l.hero.pulling);
 		Assert.True(Until(() => l.ui.dashGauge.fillAmount == 1f, 60));
 		Assert.True(l.ui.dashParticles.isPlaying);
 		Input.Press(KeyCode.Space);
-		Frames(1);
+		Steps(1);
 		Input.Press(KeyCode.D);
-		Frames(30);
+		Steps(30);
 		Assert.True(l.hero.slowMotionOn);
 		Assert.False(l.hero.pulling);
 		Assert.True(Until(() => !l.hero.slowMotionOn));
 		Assert.True(l.hero.pulling);
+	}
+
+	[Theory, InlineData(3f, false), InlineData(3f, true), InlineData(12f, false)]
+	public void ClickOnAPoleInReachPullsTheHeroAlongAChainUnlessTheLineIsBlocked(float poleX, bool blocked)
+	{
+		Level l = Build();
+		GameObject pole = new GameObject("Pole", typeof(CircleCollider2D));
+		pole.layer = LayerMask.NameToLayer("Poles");
+		pole.transform.position = new Vector3(poleX, 3);
+		pole.GetComponent<CircleCollider2D>().isTrigger = true;
+		if (blocked) Box("Block", "Ground", new Vector3(1.5f, 1.8f), new Vector2(0.6f, 0.6f));
+		Steps(2);
+		ClickAt(pole.transform.position);
+		Steps(1);
+		FireEffectBehaviour[] links = l.pool.GetComponentsInChildren<FireEffectBehaviour>();
+		GameObject poleTarget = GameObject.Find("PoleTarget(Clone)");
+		if (poleX > l.hero.whipReach)
+		{
+			Assert.Empty(links);
+			Assert.Equal(12f, l.body.velocity.y, 3);
+			return;
+		}
+		if (blocked)
+		{
+			Assert.False(l.hero.pulling);
+			Assert.Null(poleTarget);
+			Assert.All(links, k => Assert.False(k.GetComponent<Rigidbody2D>().isKinematic));
+			Assert.InRange(links.Max(k => k.transform.position.x), 1.0f, 1.35f);
+			Steps(10);
+			Assert.Equal(0.5f, l.pos.y, 2);
+		}
+		else
+		{
+			Assert.InRange(links.Length, 35, 40);
+			Assert.Equal(pole.transform.position, poleTarget.transform.position);
+			Assert.True(Until(() => !l.hero.pulling, 20));
+			Assert.InRange(Vector2.Distance(l.pos, pole.transform.position), 0f, 0.25f);
+			Assert.All(links, k => Assert.False(k.GetComponent<Rigidbody2D>().isKinematic));
+		}
+		Steps(60);
+		Assert.Empty(l.pool.GetComponentsInChildren<FireEffectBehaviour>());
+	}
+
+	[Theory, InlineData(false), InlineData(true)]
+	public void SlowMotionMarksUpToThreeTargetsAndBallsFlyToThemWhenItEnds(bool frost)
+	{
+		Game.PlayerHasFireBalls = true;
+		Game.PlayerHasFrostBalls = frost;
+		Level l = Build();
+		Steps(2);
+		if (frost) Swipe(new Vector2(640, 300), new Vector2(640, 400));
+		else { Input.Press(KeyCode.Space); Steps(1); }
+		Assert.True(l.hero.slowMotionOn);
+		Assert.Equal(0.01f, Time.timeScale);
+		Assert.Equal(0f, l.body.gravityScale);
+		Vector3[] marks = { new Vector3(3, 3), new Vector3(4, 5), new Vector3(-3, 4), new Vector3(5, 3) };
+		foreach (Vector3 m in marks) { ClickAt(m); Steps(1); }
+		Target[] targets = Object.FindObjectsOfType<Target>();
+		Assert.Equal(3, targets.Length);
+		Assert.All(targets, t => Assert.StartsWith(frost ? "BlueTarget" : "Target", t.name));
+		Assert.True(Until(() => !l.hero.slowMotionOn));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(frost ? "Attack_Frosty" : "Attack", l.anim.lastPlayed);
+		Steps(1);
+		Assert.Empty(Object.FindObjectsOfType<Target>());
+		PlayerBulletBehavior[] balls = Object.FindObjectsOfType<PlayerBulletBehavior>();
+		Assert.Equal(3, balls.Length);
+		float[] before = balls.Select((b, i) => Vector2.Distance(b.transform.position, marks[i])).ToArray();
+		Steps(10);
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.Equal(frost, balls[i].isFrosty);
+			Assert.Equal(2f, before[i] - Vector2.Distance(balls[i].transform.position, marks[i]), 2);
+		}
 	}
 }
