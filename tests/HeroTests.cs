@@ -225,4 +225,69 @@ public class HeroTests : GameTest
 			Assert.Equal(2f, before[i] - Vector2.Distance(balls[i].transform.position, marks[i]), 2);
 		}
 	}
+
+	[Theory, InlineData("Enemy", 0f, -12f, 12f), InlineData("Spikes", 0.4f, -12f, 0f), InlineData("SpikeBall", 0.4f, -24f, -24f)]
+	public void HazardsPushTheHeroBackAndCostHealth(string layer, float above, float vx, float vy)
+	{
+		Level l = Build();
+		Box(layer, layer, new Vector3(3, 0.5f + above), Vector2.one);
+		Assert.True(Until(() => l.hero.health < 6));
+		Assert.Equal(5, l.hero.health);
+		Assert.Equal(vx, l.body.velocity.x, 3);
+		Assert.Equal(vy, l.body.velocity.y, 3);
+		Assert.Equal(layer != "SpikeBall", l.facingRight);
+		Assert.Equal("Hurt", l.anim.lastPlayed);
+		Assert.Equal(new[] { true, true, false }, l.ui.shields.Select(p => p.gameObject.activeSelf));
+	}
+
+	[Fact]
+	public void AHurtHeroIsInvincibleForAMomentAndAShieldRefillsHealthToSixOnce()
+	{
+		Game.AddCurrency(30000);
+		Level l = Build();
+		GameObject enemy = Box("Enemy", "Enemy", new Vector3(3, 0.5f), Vector2.one);
+		GameObject spikes = Box("Spikes", "Spikes", new Vector3(-20, 0.5f), Vector2.one);
+		Assert.True(Until(() => l.hero.health == 5));
+		spikes.transform.position = l.pos + new Vector3(-0.9f, 0);
+		Steps(3);
+		Assert.Equal(5, l.hero.health);
+		Steps(12);
+		Assert.False(l.hero.invincible);
+		Assert.True(Until(() => l.hero.health == 4));
+		Object.Destroy(enemy);
+		GameObject button = new GameObject("UseShield");
+		l.ui.BuyAndUseShield(button);
+		Steps(1);
+		Assert.Equal(6, l.hero.health);
+		Assert.False(Game.ShieldOn);
+		Assert.False(button.activeSelf);
+		Assert.All(l.ui.shields, p => Assert.True(p.gameObject.activeSelf));
+		Steps(20);
+		spikes.transform.position = l.pos + new Vector3(-0.9f, 0);
+		Steps(1);
+		Assert.Equal(5, l.hero.health);
+		l.ui.BuyAndUseShield(new GameObject("UseShield"));
+		Steps(2);
+		Assert.Equal(5, l.hero.health);
+	}
+
+	[Theory, InlineData(false), InlineData(true)]
+	public void AtNoHealthOrOnAResetBlockTheHeroDiesLosesALifeAndGetsTheDeathScreen(bool resetBlock)
+	{
+		Level l = Build(tune: h => h.health = 1);
+		Box(resetBlock ? "ResetBlock" : "Enemy", resetBlock ? "Default" : "Enemy", new Vector3(3, 0.5f), Vector2.one);
+		Steps(2);
+		if (resetBlock) { Input.Press(KeyCode.D); Steps(1); Assert.True(l.hero.invincible); }
+		Assert.True(Until(() => l.anim.GetBool("Dead"), 30));
+		Assert.Equal("Death", l.anim.lastPlayed);
+		Assert.True(l.body.isKinematic);
+		Assert.False(l.hero.GetComponent<CircleCollider2D>().enabled || l.hero.GetComponent<BoxCollider2D>().enabled);
+		Assert.Equal(5, Game.GetLives());
+		Steps(149);
+		Assert.False(l.ui.deathScreen.gameObject.activeSelf);
+		Steps(2);
+		Assert.Equal(4, Game.GetLives());
+		Assert.True(l.ui.deathScreen.gameObject.activeSelf && l.ui.gameOverPanel.gameObject.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+	}
 }
