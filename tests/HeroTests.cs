@@ -6,6 +6,8 @@ using static HeroScene;
 
 public class HeroTests : GameTest
 {
+	public override void Dispose() { base.Dispose(); Assert.Empty(Debug.errors); }
+
 	[Fact]
 	public void HeroSpawnsRunsTurnsAtAWallCollectsASoulOpensACheckpointOnceAndEndsTheLevel()
 	{
@@ -48,7 +50,6 @@ public class HeroTests : GameTest
 		Assert.Equal(Game.GetSoulsCurrencyValue(1), Game.GetCurrency());
 		Assert.Equal(Vector2.zero, l.body.velocity);
 		Assert.True(l.hero.invincible);
-		Assert.Empty(Debug.errors);
 	}
 
 	static void Tap() { ClickAt(Vector3.zero); Steps(1); }

@@ -7,6 +7,8 @@ using static HeroScene;
 
 public class LevelObjectTests : GameTest
 {
+	public override void Dispose() { base.Dispose(); Assert.Empty(Debug.errors); }
+
 	[Fact]
 	public void MovingPlatformShuttlesOutAndBackAlongItsPointsAndSpinsWithTheTimeScale()
 	{
