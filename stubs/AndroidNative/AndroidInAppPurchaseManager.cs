@@ -1,6 +1,6 @@
 // Stands in for the Android Native plugin's Google Play billing manager (AndroidInAppPurchaseManager).
 // No store is reached: as on a device, every answer comes later, at the first end of a frame
-// (UnityEngine.Engine.FrameEnd) after the call. Setup always succeeds; product details are the test-set
+// (UnityEngine.Engine.Later) after the call. Setup always succeeds; product details are the test-set
 // StoreProducts; a purchase answers unpaid (user canceled) unless a test sets PayPurchases.
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,6 @@ public class AndroidInAppPurchaseManager
     public static readonly List<GoogleProductTemplate> StoreProducts = new List<GoogleProductTemplate>();
 
     static AndroidInAppPurchaseManager _instance;
-    static readonly Queue<Action> pending = new Queue<Action>();
 
     public static AndroidInAppPurchaseManager instance
     {
@@ -36,19 +35,19 @@ public class AndroidInAppPurchaseManager
         _instance = null;
         PayPurchases = false;
         StoreProducts.Clear();
-        pending.Clear();
+       
     }
 
     public AndroidInventory inventory { get; } = new AndroidInventory();
 
     public void loadStore()
     {
-        Later(() => ActionBillingSetupFinished?.Invoke(new BillingResult(ResponseOk, "Setup successful.")));
+        UnityEngine.Engine.Later(() => ActionBillingSetupFinished?.Invoke(new BillingResult(ResponseOk, "Setup successful.")));
     }
 
     public void retrieveProducDetails()
     {
-        Later(() =>
+        UnityEngine.Engine.Later(() =>
         {
             inventory.products.Clear();
             inventory.products.AddRange(StoreProducts);
@@ -59,7 +58,7 @@ public class AndroidInAppPurchaseManager
     public void purchase(string SKU)
     {
         bool paid = PayPurchases;
-        Later(() =>
+        UnityEngine.Engine.Later(() =>
         {
             if (!paid)
             {
@@ -74,7 +73,7 @@ public class AndroidInAppPurchaseManager
 
     public void consume(string SKU)
     {
-        Later(() =>
+        UnityEngine.Engine.Later(() =>
         {
             GooglePurchaseTemplate owned = inventory.purchases.Find(p => p.SKU == SKU);
             if (owned == null)
@@ -87,16 +86,4 @@ public class AndroidInAppPurchaseManager
         });
     }
 
-    static void Later(Action answer)
-    {
-        pending.Enqueue(answer);
-        UnityEngine.Engine.FrameEnd -= Deliver; // at most one subscription, and again if the engine dropped it
-        UnityEngine.Engine.FrameEnd += Deliver;
-    }
-
-    static void Deliver()
-    {
-        // Answers asked for while delivering wait for the next frame.
-        for (int n = pending.Count; n > 0 && pending.Count > 0; n--) pending.Dequeue()();
-    }
 }

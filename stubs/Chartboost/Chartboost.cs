@@ -1,6 +1,6 @@
 // Stands in for the Chartboost Unity SDK (namespace ChartboostSDK): interstitials and rewarded videos.
 // Nothing is cached unless a test calls Chartboost.SetCached. As with the SDK, whose callbacks come back
-// from the device, every event is raised later: at the first end of a frame (UnityEngine.Engine.FrameEnd)
+// from the device, every event is raised later: at the first end of a frame (UnityEngine.Engine.Later)
 // after the call.
 namespace ChartboostSDK
 {
@@ -35,7 +35,6 @@ namespace ChartboostSDK
 
         // location -> reward of the ad waiting there
         static readonly Dictionary<CBLocation, int> cached = new Dictionary<CBLocation, int>();
-        static readonly Queue<Action> pending = new Queue<Action>();
 
         // Test side: an ad (with this reward, for rewarded videos) is cached at the location, or no longer is.
         public static void SetCached(CBLocation location, bool isCached = true, int reward = 1)
@@ -46,21 +45,21 @@ namespace ChartboostSDK
         public static bool IsCached(CBLocation location) { return cached.ContainsKey(location); }
 
         // Test side: nothing cached, no event waiting. Handlers stay subscribed.
-        public static void Reset() { cached.Clear(); pending.Clear(); }
+        public static void Reset() { cached.Clear(); }
 
         public static void cacheInterstitial(CBLocation location)
         {
-            if (cached.ContainsKey(location)) Later(() => didCacheInterstitial?.Invoke(location));
+            if (cached.ContainsKey(location)) UnityEngine.Engine.Later(() => didCacheInterstitial?.Invoke(location));
         }
 
         public static void showInterstitial(CBLocation location)
         {
             if (!cached.ContainsKey(location))
             {
-                Later(() => didFailToLoadInterstitial?.Invoke(location, CBImpressionError.NoAdFound));
+                UnityEngine.Engine.Later(() => didFailToLoadInterstitial?.Invoke(location, CBImpressionError.NoAdFound));
                 return;
             }
-            Later(() =>
+            UnityEngine.Engine.Later(() =>
             {
                 if (!ShouldDisplay(shouldDisplayInterstitial, location)) return;
                 cached.Remove(location);
@@ -72,17 +71,17 @@ namespace ChartboostSDK
 
         public static void cacheRewardedVideo(CBLocation location)
         {
-            if (cached.ContainsKey(location)) Later(() => didCacheRewardedVideo?.Invoke(location));
+            if (cached.ContainsKey(location)) UnityEngine.Engine.Later(() => didCacheRewardedVideo?.Invoke(location));
         }
 
         public static void showRewardedVideo(CBLocation location)
         {
             if (!cached.TryGetValue(location, out int reward))
             {
-                Later(() => didFailToLoadRewardedVideo?.Invoke(location, CBImpressionError.NoAdFound));
+                UnityEngine.Engine.Later(() => didFailToLoadRewardedVideo?.Invoke(location, CBImpressionError.NoAdFound));
                 return;
             }
-            Later(() =>
+            UnityEngine.Engine.Later(() =>
             {
                 if (!ShouldDisplay(shouldDisplayRewardedVideo, location)) return;
                 cached.Remove(location);
@@ -99,17 +98,5 @@ namespace ChartboostSDK
             return ask == null || ask(location);
         }
 
-        static void Later(Action answer)
-        {
-            pending.Enqueue(answer);
-            UnityEngine.Engine.FrameEnd -= Deliver; // at most one subscription, and again if the engine dropped it
-            UnityEngine.Engine.FrameEnd += Deliver;
-        }
-
-        static void Deliver()
-        {
-            // Answers queued while delivering wait for the next frame.
-            for (int n = pending.Count; n > 0 && pending.Count > 0; n--) pending.Dequeue()();
-        }
     }
 }

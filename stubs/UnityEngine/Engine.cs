@@ -1,6 +1,6 @@
 // The stand-in engine's frame loop (not a Unity type): Unity would run this part itself. Engine.Step(delta) advances
 // one frame: input, fixed steps with physics, Start, Update, coroutines and Invoke, LateUpdate, FrameEnd (tweens),
-// destruction and scene loads. Engine.Reset() empties the scene and the clock for the next test.
+// services' answers (Later), destruction and scene loads. Engine.Reset() empties the scene and the clock for the next test.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,6 +23,11 @@ namespace UnityEngine
 		public static event Action FrameStart;
 		/// <summary>Raised once a frame after LateUpdate (tweens and services that answer on a later frame use it).</summary>
 		public static event Action FrameEnd;
+
+		static Queue<Action> later = new Queue<Action>();
+		/// <summary>Runs an answer at the end of this frame (of the next one when asked outside a frame or while answers
+		/// are given): services that answer on a later frame, as a device does, use it.</summary>
+		public static void Later(Action answer) { later.Enqueue(answer); }
 
 		internal class Invocation { public MonoBehaviour owner; public string method; public float due, rate; }
 
@@ -53,6 +58,11 @@ namespace UnityEngine
 			// A handler's exception (game code answering a service) is logged, as Unity logs it, and the frame goes on.
 			foreach (Action end in FrameEnd?.GetInvocationList() ?? new Delegate[0])
 				try { end(); } catch (Exception e) { Debug.LogException(e); }
+			for (int n = later.Count; n > 0; n--)
+			{
+				Action answer = later.Dequeue();
+				try { answer(); } catch (Exception e) { Debug.LogException(e); }
+			}
 			EndFrame();
 			inFrame = false;
 		}
@@ -68,7 +78,7 @@ namespace UnityEngine
 		{
 			// The old scene's objects read as destroyed, so singletons that hold them (x != null) let go.
 			foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
-			objects.Clear(); coroutines.Clear(); invokes.Clear(); doomed.Clear();
+			objects.Clear(); coroutines.Clear(); invokes.Clear(); doomed.Clear(); later.Clear();
 			fixedClock = 0; inFrame = false;
 			Time.Reset(); Input.Reset(); Application.Reset(); Physics2D.Reset();
 		}
