@@ -1,12 +1,16 @@
 // Stand-in scenes for the enemy and boss tests: prefabs kept out of the scene, walls, the hero with what
 // PlayerController finds (cameras, game UI, music, pool, tutorial), the hero's fire balls.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
 public abstract class FightTest : GameTest
 {
-	protected static readonly int Enemy = LayerMask.NameToLayer("Enemy");
+	protected static readonly int Enemy = LayerMask.NameToLayer("Enemy"), Boss = LayerMask.NameToLayer("Boss");
+	protected static readonly int GroundMask = LayerMask.GetMask("Ground");
+	readonly Dictionary<Animator, int> seen = new Dictionary<Animator, int>();
 	readonly Transform prefabs;
 	protected PlayerController pc;
 	protected MusicController music;
@@ -56,6 +60,7 @@ public abstract class FightTest : GameTest
 		Get<Rigidbody2D>(p).gravityScale = 0;
 		Get<BoxCollider2D>(p).enabled = false;
 		pc = Get<PlayerController>(p);
+		pc.whatIsGround = GroundMask;
 		pc.groundCheck = pc.leftWallCheck = pc.rightWallCheck = p.transform;
 		pc.haloImg = new Image[3];
 		pc.runDust = pc.glideParticles = Get<ParticleSystem>(p);
@@ -104,5 +109,34 @@ public abstract class FightTest : GameTest
 		return On(b);
 	}
 
-	protected static int Health(PlayerController p) { return p.health; }
+	/// <summary>A boss's soul: sound and a child particle system.</summary>
+	protected GameObject Soul()
+	{
+		GameObject soul = Prefab("Soul", typeof(AudioSource));
+		On(Make("Sparks", soul.transform, typeof(ParticleSystem)));
+		return soul;
+	}
+
+	/// <summary>Seconds of 1/30 s frames while clips send their animation events as Unity would: each state played, or
+	/// bool parameter set, named in clipEvents (pairs: clip, method) sends the method; the bool is then cleared, as the
+	/// animator of a pooled object is reset on reuse.</summary>
+	protected void Animate(float seconds, params string[] clipEvents)
+	{
+		for (float t = 0; t < seconds - 1e-4f; t += 1 / 30f)
+		{
+			Engine.Step(1 / 30f);
+			foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>())
+			{
+				int n;
+				seen.TryGetValue(a, out n);
+				seen[a] = a.played.Count;
+				for (int i = 0; i < clipEvents.Length; i += 2)
+					if (a.played.Skip(n).Contains(clipEvents[i]) || a.GetBool(clipEvents[i]))
+					{
+						a.parameters.Remove(clipEvents[i]);
+						Send(a.gameObject, clipEvents[i + 1]);
+					}
+			}
+		}
+	}
 }
