@@ -116,4 +116,81 @@ public class BossTests : FightTest
 		Assert.True(Get<Collider2D>(b.gameObject).enabled);
 		Assert.Same(ObjectPool<Transform>.instance.transform, marker.transform.parent);
 	}
+
+	FrogBossController FrogBoss()
+	{
+		Box("Floor", 0, -1, 60, 1);
+		Box("FragileWall", -20, 2, 1, 6);
+		Box("BackWall", 12, 2, 1, 6);
+		GameObject pole = On(At("Pole", 2, 5, null, typeof(SpriteRenderer)));
+		pole.tag = "FrogBossPole";
+		GameObject head = At("GhostKnightHead", 4, 3, null, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(GhostKnightHead));
+		Get<Rigidbody2D>(head).isKinematic = true;
+		Get<Rigidbody2D>(head).mass = 10;
+		At("P1", 2, 4, head.transform);
+		At("P2", 0.8f, 3, head.transform);
+		GameObject boss = At("FrogBoss", 10.4f, 0.5f, null, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(AudioSource),
+			typeof(LineRenderer), typeof(FrogBossController));
+		boss.layer = Boss;
+		Get<CircleCollider2D>(boss).radius = 1;
+		Get<Rigidbody2D>(boss).velocity = Vector2.right; // rolls back against its wall
+		FrogBossController fbc = Get<FrogBossController>(boss);
+		fbc.whatIsPlayer = LayerMask.GetMask("Player");
+		fbc.shootClips = new[] { Clip("spit") };
+		fbc.chargeSpeed = 10;
+		GameObject ball = Prefab("FrogBossBullet", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(Animator), typeof(ParticleSystem), typeof(FrogBossBullet));
+		Get<Rigidbody2D>(ball).gravityScale = 0;
+		Get<CircleCollider2D>(ball).radius = 0.3f;
+		fbc.bullet = Get<FrogBossBullet>(ball);
+		fbc.bullet.explosion = Get<ParticleSystem>(ball);
+		fbc.bullet.speed = 0.1f;
+		Get<LineRenderer>(boss).enabled = false;
+		On(head);
+		On(boss);
+		return fbc;
+	}
+
+	[Fact]
+	public void FrogBossRingsAndSpitsUntilTheHeroHitsItsHeadThenChargesTillTheFourthFragileWallHit()
+	{
+		Hero(-10, 3).health = 300; // the growing ring hurts the hero whenever his invincibility runs out inside it
+		FrogBossController fbc = FrogBoss();
+		GameObject head = GameObject.Find("GhostKnightHead"), pole = GameObject.FindGameObjectWithTag("FrogBossPole");
+		Animate(2);
+		Assert.False(Get<LineRenderer>(fbc.gameObject).enabled);
+		pc.transform.position = new Vector3(0, 3, 0);
+		Animate(3, "Dissipate", "DestroyFireball");
+		Assert.False(pole.activeSelf);
+		Assert.True(Get<LineRenderer>(fbc.gameObject).enabled);
+		Assert.True(pc.health < 300);
+		Assert.NotEmpty(Object.FindObjectsOfType<FrogBossBullet>());
+		for (int hit = 1; hit <= 4; hit++)
+		{
+			Assert.True(Animate(30, () => Get<Collider2D>(head).enabled, "Dissipate", "DestroyFireball"));
+			Assert.Equal(new Vector3(0.8f, 3, 0), head.transform.position);
+			Assert.Equal(1f, Get<SpriteRenderer>(pole).material.color.a, 3);
+			pc.transform.position = new Vector3(-0.1f, 3, 0); // the hero strikes the head
+			Assert.True(Animate(5, () => Get<Rigidbody2D>(fbc.gameObject).velocity.x < 0, "Dissipate", "DestroyFireball"));
+			Assert.Empty(Object.FindObjectsOfType<FrogBossBullet>());
+			if (hit < 4) Assert.True(Animate(15, () => Get<LineRenderer>(fbc.gameObject).enabled, "Dissipate", "DestroyFireball"));
+		}
+		Assert.True(Animate(5, () => !fbc, "Dissipate", "DestroyFireball"));
+		Assert.False(head);
+		Assert.False(pole.activeSelf);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void FrogBossChargeGoesThroughTheHero()
+	{
+		Hero(-6, 0);
+		FrogBossController fbc = FrogBoss();
+		fbc.StartCharge();
+		Collider2D hero = Get<Collider2D>(pc.gameObject), boss = Get<Collider2D>(fbc.gameObject);
+		Assert.True(Animate(3, () => Physics2D.GetIgnoreCollision(hero, boss)));
+		Assert.Equal(5, pc.health);
+		Animate(0.6f);
+		Assert.False(Physics2D.GetIgnoreCollision(hero, boss));
+		Assert.True(fbc.transform.position.x < -7);
+	}
 }

@@ -120,10 +120,14 @@ public abstract class FightTest : GameTest
 	/// <summary>Seconds of 1/30 s frames while clips send their animation events as Unity would: each state played, or
 	/// bool parameter set, named in clipEvents (pairs: clip, method) sends the method; the bool is then cleared, as the
 	/// animator of a pooled object is reset on reuse.</summary>
-	protected void Animate(float seconds, params string[] clipEvents)
+	protected void Animate(float seconds, params string[] clipEvents) { Animate(seconds, () => false, clipEvents); }
+
+	/// <summary>As Animate, stopping early once until holds; tells whether it did.</summary>
+	protected bool Animate(float seconds, Func<bool> until, params string[] clipEvents)
 	{
 		for (float t = 0; t < seconds - 1e-4f; t += 1 / 30f)
 		{
+			if (until()) return true;
 			Engine.Step(1 / 30f);
 			foreach (Animator a in UnityEngine.Object.FindObjectsOfType<Animator>())
 			{
@@ -138,5 +142,6 @@ public abstract class FightTest : GameTest
 					}
 			}
 		}
+		return until();
 	}
 }
