@@ -193,4 +193,109 @@ public class BossTests : FightTest
 		Assert.False(Physics2D.GetIgnoreCollision(hero, boss));
 		Assert.True(fbc.transform.position.x < -7);
 	}
+
+	static readonly string[] golemClips = { "BolemGossSkull_Shoot", "Shoot", "BolemGoss_Rise", "ChooseNextAttack",
+		"BolemGoss_ThrowEnd", "SpikeAttack", "BolemGoss_Attack", "SpikeAttack", "BolemGossBullet_Break", "DestroyGameobject" };
+
+	BolemGossSkull Golem()
+	{
+		Box("Floor", 0, -1, 60, 1);
+		Box("WallL", -15, 5, 1, 12);
+		Box("WallR", 15, 5, 1, 12);
+		foreach (string door in new[] { "Ice_Door_1", "Ice_Door_2" }) On(At(door, door.EndsWith("1") ? -8 : 12, 2, null, typeof(AudioSource)));
+		GameObject rack = At("BolemGossSpikeRack", 0, -3, null);
+		for (int i = 0; i < 2; i++) On(At("Spike", i * 2, -3, rack.transform, typeof(BoxCollider2D), typeof(AudioSource), typeof(BolemGossSpike)));
+		On(rack);
+		On(At("PoleEnemy", 0, 8, null, typeof(PoleEnemy))).tag = "BolemGossPoleEnemy";
+		GameObject body = At("BolemGoss", 5, 1, null, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(AudioSource), typeof(Animator), typeof(ParticleSystem), typeof(BolemGoss));
+		Get<BoxCollider2D>(body).size = new Vector2(2, 3);
+		At("SpikeBallPosition", 5, 3, body.transform);
+		BolemGoss bg = Get<BolemGoss>(body);
+		bg.personalSnowfall = bg.magicChannel = Get<ParticleSystem>(body);
+		GameObject ball = bg.spikeBall = Prefab("SpikeBall", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpikeBall));
+		ball.layer = LayerMask.NameToLayer("SpikeBall");
+		On(body);
+		GameObject skull = At("BolemGossSkull", 0, 2, null, typeof(Animator), typeof(AudioSource), typeof(Rigidbody2D), typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(ParticleSystem), typeof(BolemGossSkull));
+		Get<Rigidbody2D>(skull).isKinematic = true;
+		Get<CircleCollider2D>(skull).isTrigger = true;
+		Get<CircleCollider2D>(skull).radius = 1;
+		At("BodyPositionUpright", 5, 3, skull.transform);
+		At("BodyPositionDowned", 5, 1, skull.transform);
+		BolemGossSkull bgs = Get<BolemGossSkull>(skull);
+		bgs.twinkleLeft = bgs.twinkleRight = bgs.deathplosion = bgs.explosion = bgs.glow = Get<ParticleSystem>(skull);
+		bgs.bossHUD = Make("GolemHUD", null, typeof(Image));
+		bgs.healthBar = Get<Image>(bgs.bossHUD);
+		bgs.lockBar = Get<Image>(On(Make("Lock", bgs.bossHUD.transform, typeof(Image))));
+		bgs.intro = Make("GolemIntro");
+		bgs.soul = Soul();
+		bgs.jaw = Prefab("Jaw");
+		bgs.whatIsGround = GroundMask;
+		GameObject bullet = bgs.bullet = Prefab("BolemGossBullet", typeof(Animator), typeof(AudioSource), typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BolemGossBullet));
+		Get<Rigidbody2D>(bullet).gravityScale = 0;
+		Get<CircleCollider2D>(bullet).radius = 0.2f;
+		Get<BolemGossBullet>(bullet).speed = 5;
+		return Get<BolemGossSkull>(On(skull));
+	}
+
+	/// <summary>The hero's fire ball meets the skull's next bullet, which flies back into the skull.</summary>
+	void Counter(BolemGossSkull bgs)
+	{
+		System.Func<BolemGossBullet> next = () => Object.FindObjectsOfType<BolemGossBullet>().FirstOrDefault(b => b.tag != "CounteredBullet");
+		Assert.True(Animate(60, () => Get<Collider2D>(bgs.gameObject).enabled && next(), golemClips));
+		GameObject bullet = next().gameObject;
+		Send(bullet, "OnTriggerEnter2D", Get<Collider2D>(Fireball(50, 50, 60, 50)));
+		Send(bgs.gameObject, "OnTriggerEnter2D", Get<Collider2D>(bullet));
+		Send(bullet, "OnTriggerEnter2D", Get<Collider2D>(bgs.gameObject));
+	}
+
+	[Fact]
+	public void GolemSkullWakesThenSkullAndBodyFightInFourStagesUntilItsSoulGivesFrostBalls()
+	{
+		Hero(-3, 0).health = 100;
+		BolemGossSkull bgs = Golem();
+		GameObject pole = GameObject.FindWithTag("BolemGossPoleEnemy");
+		Animate(15, golemClips);
+		Assert.False(bgs.intro);
+		Assert.False(Game.PlayGolemIntro);
+		Assert.True(bgs.bossHUD.activeSelf);
+		Assert.Equal(-1f, GameObject.Find("Ice_Door_1").transform.position.y, 3);
+		for (int stage = 1; stage <= 4; stage++)
+		{
+			for (int hit = 0; hit < 3; hit++) Counter(bgs);
+			if (stage == 4) break;
+			Assert.True(Animate(30, () => bgs.healthBar.fillAmount == 1 && !Get<Collider2D>(bgs.gameObject).enabled, golemClips));
+			Assert.Equal(stage < 3, Object.FindObjectOfType<SpikeBall>() != null);
+		}
+		Assert.True(pole.activeSelf);
+		Assert.True(Animate(60, () => Game.PlayerHasFrostBalls, golemClips));
+		Assert.True(pc.hasFrostBalls);
+		Assert.False(pole);
+		Assert.NotNull(GameObject.Find("Jaw(Clone)"));
+		Assert.Equal("BolemGossSkull_Dead", Get<Animator>(bgs.gameObject).lastPlayed);
+		Animate(8);
+		Assert.Equal(5f, GameObject.Find("Ice_Door_2").transform.position.y, 3);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void GolemSkullSeenBeforeSkipsItsIntroAndABulletTheHeroCountersHurtsIt()
+	{
+		Game.PlayGolemIntro = false;
+		Hero(-3, 0);
+		BolemGossSkull bgs = Golem();
+		Animate(0.5f);
+		Assert.Equal(3.5f, bgs.transform.position.y, 3);
+		Assert.False(bgs.bossHUD.activeSelf);
+		Animate(0.7f);
+		Assert.False(bgs.intro.activeSelf);
+		Assert.True(bgs.bossHUD.activeSelf);
+		Assert.Same(music.levelMusics[0], Get<AudioSource>(music.gameObject).clip);
+		Send(bgs.gameObject, "Shoot"); // one shot only, so no other bullet gets in the way
+		GameObject bullet = Object.FindObjectOfType<BolemGossBullet>().gameObject;
+		Fireball(-3, 0, bullet.transform.position.x, bullet.transform.position.y);
+		Assert.True(Animate(3, () => bgs.healthBar.fillAmount < 1));
+		Assert.Equal(0.67f, bgs.healthBar.fillAmount);
+		Assert.Equal("CounteredBullet", bullet.tag);
+		Assert.Equal("BolemGossBullet_Break", Get<Animator>(bullet).lastPlayed);
+	}
 }
