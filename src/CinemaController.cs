@@ -482,6 +482,7 @@ public class CinemaController : MonoBehaviour
         bossController.AttackMode = true;
         bossController.cinematic = false;
         handBoss.GetComponent<Collider2D>().enabled = true;
+        GameManager.Instance.PlayHandIntro = false;
         cinemaPlaying = false;
         skipText.SetActive(false);
         cc.SetTarget(player.transform);

@@ -134,12 +134,11 @@ public abstract class FightTest : GameTest
 				int n;
 				seen.TryGetValue(a, out n);
 				seen[a] = a.played.Count;
-				for (int i = 0; i < clipEvents.Length; i += 2)
-					if (a.played.Skip(n).Contains(clipEvents[i]) || a.GetBool(clipEvents[i]))
-					{
-						a.parameters.Remove(clipEvents[i]);
-						Send(a.gameObject, clipEvents[i + 1]);
-					}
+				foreach (int i in Enumerable.Range(0, clipEvents.Length / 2).Where(i => a.played.Skip(n).Contains(clipEvents[2 * i]) || a.GetBool(clipEvents[2 * i])).ToList())
+				{
+					a.parameters.Remove(clipEvents[2 * i]);
+					a.gameObject.SendMessage(clipEvents[2 * i + 1], null, SendMessageOptions.DontRequireReceiver);
+				}
 			}
 		}
 		return until();
