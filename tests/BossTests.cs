@@ -84,7 +84,7 @@ public class BossTests : FightTest
 		Animate(3.5f);
 		Assert.Equal(intro, fb.intro.activeSelf);
 		Assert.Equal(!intro, fb.bossHUD.activeSelf);
-		Assert.Equal(!intro, pc.maxSpeed == 0 && !pc.invincible);
+		Assert.Equal(intro, pc.invincible); // held by the cinematic
 	}
 
 	[Fact]
@@ -251,7 +251,7 @@ public class BossTests : FightTest
 	[Fact]
 	public void GolemSkullWakesThenSkullAndBodyFightInFourStagesUntilItsSoulGivesFrostBalls()
 	{
-		Hero(-3, 0).health = 100;
+		Hero(-3, 0);
 		BolemGossSkull bgs = Golem();
 		GameObject pole = GameObject.FindWithTag("BolemGossPoleEnemy");
 		Animate(15, golemClips);

@@ -17,7 +17,7 @@ public abstract class FightTest : GameTest
 
 	protected FightTest()
 	{
-		GameUIController.instance = null;
+		GameUIController.instance = null; // one left from an earlier test would make this test's destroy itself
 		UnityEngine.Random.InitState(7);
 		prefabs = new GameObject("Prefabs").transform;
 		prefabs.gameObject.SetActive(false);
@@ -43,9 +43,9 @@ public abstract class FightTest : GameTest
 	protected GameObject Prefab(string name, params Type[] types) { return On(Make(name, prefabs, types)); }
 
 	/// <summary>A solid box w × h centred at (x, y) on a layer.</summary>
-	protected static GameObject Box(string name, float x, float y, float w, float h, string layer = "Ground", Transform parent = null)
+	protected static GameObject Box(string name, float x, float y, float w, float h, string layer = "Ground")
 	{
-		GameObject g = At(name, x, y, parent, typeof(BoxCollider2D), typeof(SpriteRenderer));
+		GameObject g = At(name, x, y, null, typeof(BoxCollider2D), typeof(SpriteRenderer));
 		g.GetComponent<BoxCollider2D>().size = new Vector2(w, h);
 		g.layer = LayerMask.NameToLayer(layer);
 		return On(g);
@@ -118,8 +118,8 @@ public abstract class FightTest : GameTest
 	}
 
 	/// <summary>Seconds of 1/30 s frames while clips send their animation events as Unity would: each state played, or
-	/// bool parameter set, named in clipEvents (pairs: clip, method) sends the method; the bool is then cleared, as the
-	/// animator of a pooled object is reset on reuse.</summary>
+	/// bool parameter set, named in clipEvents (pairs: clip, method) sends the method to the object's scripts that have
+	/// it; the bool is then cleared, as the animator of a pooled object is reset on reuse.</summary>
 	protected void Animate(float seconds, params string[] clipEvents) { Animate(seconds, () => false, clipEvents); }
 
 	/// <summary>As Animate, stopping early once until holds; tells whether it did.</summary>

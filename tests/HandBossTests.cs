@@ -147,4 +147,29 @@ public class HandBossTests : FightTest
 		Assert.Equal(boss.EndPosition.position, boss.Book.transform.position);
 		Assert.Empty(Debug.errors);
 	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void HandIntroIsSkippedByADoubleTapOrOnceSeen(bool seen)
+	{
+		Game.PlayHandIntro = !seen;
+		Arena();
+		Frames(1);
+		if (!seen)
+		{
+			Enter("bossTrigger");
+			Animate(2);
+			Input.Click("Fire1");
+			Frames(1);
+			Input.Click("Fire1");
+		}
+		Frames(1);
+		Assert.False(Game.PlayHandIntro);
+		Assert.Equal(new Vector3(48.1f, 10.1f, 0), boss.transform.position);
+		Assert.True(boss.Shield.activeSelf && boss.BossHUD.activeSelf && !cinema.Arm.activeSelf);
+		Assert.Equal(!seen, pc.invincible);
+		Animate(1.6f);
+		Assert.False(pc.invincible || boss.cinematic);
+	}
 }
