@@ -42,7 +42,6 @@ namespace ChartboostSDK
             if (isCached) cached[location] = reward; else cached.Remove(location);
         }
 
-        public static bool IsCached(CBLocation location) { return cached.ContainsKey(location); }
 
         // Test side: nothing cached, no event waiting. Handlers stay subscribed.
         public static void Reset() { cached.Clear(); }

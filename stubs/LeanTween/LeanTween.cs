@@ -34,7 +34,6 @@ public static class LeanTween
 	static readonly List<LTDescr> tweens = new List<LTDescr>();
 
 	/// <summary>Number of tweens not yet finished.</summary>
-	public static int tweensRunning { get { return tweens.Count; } }
 
 	/// <summary>Drops every tween where it stands (tests call it between runs).</summary>
 	public static void cancelAll() { foreach (LTDescr t in tweens) t.done = true; tweens.Clear(); }

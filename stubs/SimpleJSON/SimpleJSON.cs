@@ -133,12 +133,6 @@ namespace SimpleJSON
 			set { SetNumber(value); }
 		}
 
-		public float AsFloat
-		{
-			get { return (float)AsDouble; }
-			set { SetNumber(value); }
-		}
-
 		public int AsInt
 		{
 			get { return (int)AsDouble; }

@@ -20,7 +20,6 @@ namespace UnityEngine
 	}
 
 	public enum ForceMode2D { Force, Impulse }
-	public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
 
 	public class Rigidbody2D : Component
 	{
@@ -32,7 +31,6 @@ namespace UnityEngine
 		public float drag, angularDrag = 0.05f;
 		public bool fixedAngle, freezeRotation;
 		public bool simulated = true;
-		public RigidbodyInterpolation2D interpolation;
 		public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
 		public float rotation { get { return transform.eulerAngles.z; } set { transform.eulerAngles = new Vector3(0, 0, value); } }
 		public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
@@ -42,26 +40,18 @@ namespace UnityEngine
 		}
 		public void AddTorque(float torque) { AddTorque(torque, ForceMode2D.Force); }
 		public void AddTorque(float torque, ForceMode2D mode) { angularVelocity += torque / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime) * Mathf.Rad2Deg; }
-		public void MovePosition(Vector2 p) { position = p; }
-		public void MoveRotation(float angle) { rotation = angle; }
-		public void Sleep() { }
-		public void WakeUp() { }
-		public bool IsAwake() { return true; }
 	}
 
 	public class Collider2D : Behaviour
 	{
 		public bool isTrigger;
 		public Vector2 offset;
-		public PhysicsMaterial2D sharedMaterial;
 		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 		internal Vector2 Center { get { return transform.TransformPoint(offset); } }
 		internal virtual Vector2 HalfSize { get { return Vector2.zero; } }
 		internal virtual bool IsCircle { get { return false; } }
 		internal float Radius { get { return HalfSize.x; } }
 		public Bounds bounds { get { return new Bounds(Center, (Vector3)(HalfSize * 2f)); } }
-		public bool OverlapPoint(Vector2 p) { return Physics2D.Overlaps(this, p, 0f); }
-		public bool IsTouching(Collider2D other) { return Physics2D.Separation(this, other).depth >= -Physics2D.contactSlop; }
 	}
 
 	public class CircleCollider2D : Collider2D
@@ -99,9 +89,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class EdgeCollider2D : BoxCollider2D { }
 	public class Collider : Component { public bool isTrigger; }
-	public class PhysicsMaterial2D : Object { public float bounciness, friction; }
 
 	public struct ContactPoint2D
 	{
@@ -134,7 +122,6 @@ namespace UnityEngine
 	{
 		public static Vector2 gravity = new Vector2(0, -9.81f);
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int AllLayers = ~0;
 		public static bool queriesHitTriggers = true;
 		internal const float contactSlop = 0.01f;
 		static HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
@@ -204,10 +191,6 @@ namespace UnityEngine
 		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask)
 		{
 			return All().FirstOrDefault(c => InMask(c, layerMask) && Overlaps(c, point, radius));
-		}
-		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			return All().Where(c => InMask(c, layerMask) && Overlaps(c, point, radius)).ToArray();
 		}
 
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }

@@ -12,22 +12,14 @@ namespace UnityEngine
 		public Rect rect = new Rect(0, 0, 100, 100);
 		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
 	}
-	public class Texture : Object { public int width = 256, height = 256; }
-	public class Texture2D : Texture { }
-	public class Shader : Object { }
-	public class Font : Object { }
 
 	public class Material : Object
 	{
 		public Color color = Color.white;
-		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
-		public Texture mainTexture;
+		public Vector2 mainTextureOffset;
 		public int renderQueue = 2000;
 		public Material() { }
-		public Material(Material source) { color = source.color; mainTextureOffset = source.mainTextureOffset; mainTexture = source.mainTexture; name = source.name; }
-		public void SetColor(string property, Color c) { color = c; }
-		public Color GetColor(string property) { return color; }
-		public void SetTextureOffset(string property, Vector2 o) { mainTextureOffset = o; }
+		public Material(Material source) { color = source.color; mainTextureOffset = source.mainTextureOffset; name = source.name; }
 		public void SetFloat(string property, float v) { }
 	}
 
@@ -36,8 +28,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public Material sharedMaterial;
 		[NonSerialized] Material own;
-		public string sortingLayerName = "Default";
-		public int sortingOrder;
 		/// <summary>As in Unity, the first read gives this renderer its own copy of the shared material.</summary>
 		public Material material
 		{
@@ -45,30 +35,25 @@ namespace UnityEngine
 			set { own = value; }
 		}
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 	public class MeshRenderer : Renderer { }
-	public class TrailRenderer : Renderer { public float time = 1f; }
 
 	public class LineRenderer : Renderer
 	{
 		public bool useWorldSpace = true;
 		public Vector3[] positions = new Vector3[2];
-		public float startWidth = 1f, endWidth = 1f;
-		public Color startColor = Color.white, endColor = Color.white;
 		public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
 		public int positionCount { get { return positions.Length; } set { SetVertexCount(value); } }
 		public void SetPosition(int index, Vector3 p) { positions[index] = p; }
 		public Vector3 GetPosition(int index) { return positions[index]; }
+		public float startWidth = 1f, endWidth = 1f;
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 	}
 
 	public class Mesh : Object
@@ -94,17 +79,11 @@ namespace UnityEngine
 	{
 		public bool loop = true, playOnAwake = true;
 		public float startLifetime = 5f, startSize = 1f, startSpeed = 5f, startRotation, startDelay, duration = 5f;
-		public float emissionRate = 10f, gravityModifier, playbackSpeed = 1f;
-		public int maxParticles = 1000;
 		public Color startColor = Color.white;
 		public ParticleSystemSimulationSpace simulationSpace;
 		[NonSerialized] bool playing, paused;
 		[NonSerialized] public int emitted;
 		public bool isPlaying { get { return playing; } }
-		public bool isPaused { get { return paused; } }
-		public bool isStopped { get { return !playing && !paused; } }
-		public bool enableEmission = true;
-		public int particleCount { get { return playing ? 1 : 0; } }
 		// Unity's "with children" is the default for these calls.
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { ForEach(withChildren, p => { p.playing = true; p.paused = false; }); }
@@ -114,7 +93,6 @@ namespace UnityEngine
 		public void Pause(bool withChildren) { ForEach(withChildren, p => { p.playing = false; p.paused = true; }); }
 		public void Clear() { Clear(true); }
 		public void Clear(bool withChildren) { }
-		public void Emit(int count) { emitted += count; }
 		public void Simulate(float t) { }
 		void ForEach(bool withChildren, Action<ParticleSystem> a)
 		{
@@ -122,7 +100,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class RuntimeAnimatorController : Object { }
 
 	public class Animator : Behaviour
 	{
@@ -130,23 +107,16 @@ namespace UnityEngine
 		[NonSerialized] public Dictionary<string, object> parameters = new Dictionary<string, object>();
 		[NonSerialized] public List<string> played = new List<string>();
 		public float speed = 1f;
-		public RuntimeAnimatorController runtimeAnimatorController;
-		public bool applyRootMotion;
 		public string lastPlayed { get { return played.LastOrDefault(); } }
 		public void Play(string state) { played.Add(state); }
 		public void Play(string state, int layer) { played.Add(state); }
 		public void Play(string state, int layer, float normalizedTime) { played.Add(state); }
-		public void CrossFade(string state, float t) { played.Add(state); }
 		public void StopPlayback() { }
-		public void Rebind() { }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) ? (float)v : 0f; }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
 		public void SetTrigger(string name) { parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
 	}
 
 	public class AudioClip : Object { public float length = 1f; }
@@ -161,20 +131,16 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f, time;
 		public bool loop, mute, playOnAwake = true;
-		public Audio.AudioMixerGroup outputAudioMixerGroup;
 		[NonSerialized] bool playing;
 		/// <summary>Clips played with PlayOneShot, in order.</summary>
 		[NonSerialized] public List<AudioClip> oneShots = new List<AudioClip>();
 		public bool isPlaying { get { return playing; } }
 		public void Play() { playing = true; }
 		public void Play(ulong delay) { playing = true; }
-		public void PlayDelayed(float delay) { playing = true; }
 		public void Stop() { playing = false; }
 		public void Pause() { playing = false; }
-		public void UnPause() { playing = true; }
 		public void PlayOneShot(AudioClip c) { oneShots.Add(c); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { oneShots.Add(c); }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
 	}
 
 	public class Camera : Behaviour
@@ -182,8 +148,6 @@ namespace UnityEngine
 		public float orthographicSize = 5f, fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
 		public bool orthographic = true;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public Color backgroundColor = Color.black;
-		public int cullingMask = -1;
 		public static Camera main
 		{
 			get
@@ -221,7 +185,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-	public class AudioMixerGroup : Object { }
 	public class AudioMixer : Object
 	{
 		/// <summary>Exposed parameters by name.</summary>

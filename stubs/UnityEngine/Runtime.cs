@@ -19,7 +19,6 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 		public static float deltaTime { get { return Engine.inFixed ? fixedDeltaTime : scaledDelta; } }
 		public static float unscaledDeltaTime { get { return unscaledDelta; } }
-		public static float smoothDeltaTime { get { return scaledDelta; } }
 
 		internal static void BeginFrame(float dt)
 		{
@@ -40,7 +39,6 @@ namespace UnityEngine
 		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public float deltaTime;
-		public int tapCount;
 		public TouchPhase phase;
 	}
 
@@ -54,12 +52,9 @@ namespace UnityEngine
 		static List<string> nextButtonsDown = new List<string>(), nextButtonsUp = new List<string>();
 		static Touch[] current = new Touch[0], next = new Touch[0];
 		public static Vector3 mousePosition;
-		public static bool multiTouchEnabled = true;
 
 		/// <summary>Key pressed (down and up) in the next frame.</summary>
 		public static void Press(KeyCode key) { nextDown.Add(key); nextUp.Add(key); }
-		public static void KeyDown(KeyCode key) { nextDown.Add(key); }
-		public static void KeyUp(KeyCode key) { nextUp.Add(key); }
 		/// <summary>A button ("Fire1") pressed and released in the next frame, at the given mouse position if any.</summary>
 		public static void Click(string button, Vector3? at = null)
 		{
@@ -87,11 +82,8 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetKey(KeyCode key) { return held.Contains(key) || down.Contains(key); }
 		public static bool GetButtonDown(string name) { return buttonsDown.Contains(name); }
 		public static bool GetButtonUp(string name) { return buttonsUp.Contains(name); }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && buttonsDown.Contains("Fire1"); }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && buttonsUp.Contains("Fire1"); }
 		public static int touchCount { get { return current.Length; } }
 		public static Touch[] touches { get { return current.ToArray(); } }
 		public static Touch GetTouch(int i) { return current[i]; }
@@ -107,7 +99,6 @@ namespace UnityEngine
 	{
 		public static int width = 1280, height = 720;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
-		public static float dpi = 160;
 	}
 
 	public class AsyncOperation : YieldInstruction
@@ -119,7 +110,6 @@ namespace UnityEngine
 		public int priority;
 	}
 
-	public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, LinuxPlayer }
 
 	/// <summary>Scenes are registered by the caller (name and a builder of its objects); the build index is the
 	/// registration order. A load destroys the scene's objects (not DontDestroyOnLoad ones) at the end of the frame
@@ -134,9 +124,6 @@ namespace UnityEngine
 		public static bool isQuitting { get; private set; }
 		public static int loadedLevel { get; private set; }
 		public static string loadedLevelName { get { return loadedLevel < scenes.Count ? scenes[loadedLevel] : ""; } }
-		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-		public static bool isMobilePlatform = false;
-		public static bool isEditor = false;
 
 		public static string persistentDataPath
 		{
@@ -223,8 +210,6 @@ namespace UnityEngine
 		public static void DeleteAll() { Values.Clear(); }
 		public static void SetString(string key, string value) { Values[key] = value; }
 		public static string GetString(string key, string fallback = "") { string v; return Values.TryGetValue(key, out v) ? v : fallback; }
-		public static void SetInt(string key, int value) { Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
-		public static int GetInt(string key, int fallback = 0) { int v; return int.TryParse(GetString(key, null), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : fallback; }
 		public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); }
 		public static float GetFloat(string key, float fallback = 0f) { float v; return float.TryParse(GetString(key, null), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : fallback; }
 		public static void Save()
@@ -257,15 +242,11 @@ namespace UnityEngine
 		public static readonly List<string> errors = new List<string>();
 		public static bool quiet = true;
 		public static void Log(object message) { if (!quiet) Console.WriteLine(message); }
-		public static void LogWarning(object message) { Log(message); }
 		public static void LogError(object message) { errors.Add(Convert.ToString(message)); Log(message); }
 		public static void LogException(Exception e) { errors.Add(e.ToString()); Console.Error.WriteLine(e); }
 		public static void DrawLine(Vector3 a, Vector3 b) { }
 		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
 		public static void DrawLine(Vector3 a, Vector3 b, Color c, float duration) { }
-		public static void DrawRay(Vector3 a, Vector3 d) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
-		public static void Break() { }
 	}
 
 	public static class Gizmos
@@ -273,11 +254,6 @@ namespace UnityEngine
 		public static Color color;
 		public static void DrawLine(Vector3 a, Vector3 b) { }
 		public static void DrawSphere(Vector3 c, float r) { }
-		public static void DrawWireSphere(Vector3 c, float r) { }
 	}
 
-	public static class Handheld
-	{
-		public static void Vibrate() { }
-	}
 }
