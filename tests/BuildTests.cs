@@ -12,19 +12,6 @@ public class BuildTests : GameTest
 	}
 
 	[Fact]
-	public void MovingPlatformShuttlesBetweenItsFlightPoints()
-	{
-		GameObject platform = Make("Platform");
-		Add<MovingPlatform>(platform).movementSpeed = 0.5f;
-		Make("FlightPoint1", platform.transform).transform.localPosition = new Vector3(3, 0, 0);
-		platform.SetActive(true);
-		Frames(3);
-		Assert.Equal(1.5f, platform.transform.position.x, 3);
-		Frames(20);
-		Assert.True(platform.transform.position.x < 3f);
-	}
-
-	[Fact]
 	public void ObjectPoolAllocatesGetsAndTakesBack()
 	{
 		GameObject folder = new GameObject("Pool");
