@@ -17,7 +17,6 @@ public abstract class FightTest : GameTest
 
 	protected FightTest()
 	{
-		GameUIController.instance = null; // one left from an earlier test would make this test's destroy itself
 		UnityEngine.Random.InitState(7);
 		prefabs = new GameObject("Prefabs").transform;
 		prefabs.gameObject.SetActive(false);

@@ -30,7 +30,6 @@ public static class HeroScene
 	public static Level Build(Vector3? start = null, Action<PlayerController> tune = null)
 	{
 		if (GameManager.Instance.CurrentLevel == null) GameManager.Instance.SetCurrentLevel(0, 1);
-		GameUIController.instance = null;   // a static of an earlier test's scene
 		Level l = new Level();
 		l.prefabs = Inactive("Prefabs").transform;
 

@@ -7,16 +7,6 @@ using Xunit;
 
 public abstract class UITest : GameTest
 {
-	// A game UI left from another test (its objects dropped by Engine.Reset, not destroyed) would stay the singleton.
-	protected UITest() { GameUIController.instance = null; }
-
-	public override void Dispose()
-	{
-		GameUIController.instance = null;
-		InternetReachabilityVerifier.Instance.status = InternetReachabilityVerifier.Status.Offline;
-		base.Dispose();
-	}
-
 	/// <summary>An inactive UI object (RectTransform) with the given components.</summary>
 	protected static GameObject UI(string name, Transform parent = null, params Type[] types)
 	{

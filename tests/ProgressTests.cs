@@ -11,15 +11,6 @@ using Xunit;
 /// <summary>Helpers for the progress, shop and store tests.</summary>
 public abstract class ProgressTest : GameTest
 {
-	protected ProgressTest()
-	{
-		// Singletons kept by the game's classes outlive a test's world.
-		typeof(LifeTimer).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		UnityAdsManager.instance = null;
-		GameUIController.instance = null;
-		AudioListener.volume = 1f;
-	}
-
 	protected static string SavePath { get { return Path.Combine(DataPath, "GameManager_current.txt"); } }
 
 	/// <summary>An active GameObject with a Text and the given behaviour.</summary>

@@ -35,6 +35,8 @@ public abstract class GameTest : IDisposable
 		UnityEngine.Advertisements.Advertisement.Reset();
 		UnityEngine.Analytics.Analytics.Events.Clear();
 		AndroidMessage.Shown.Clear();
+		InternetReachabilityVerifier.Instance.status = InternetReachabilityVerifier.Status.Offline;
+		AudioListener.volume = 1f;
 		foreach (Type t in new[] { typeof(ChartboostSDK.Chartboost), typeof(AndroidInAppPurchaseManager) })
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);

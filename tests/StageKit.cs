@@ -7,13 +7,6 @@ using UnityEngine.UI;
 
 public abstract class StageTest : GameTest
 {
-	protected StageTest()
-	{
-		// Singletons of an earlier test's (dropped) scene.
-		GameUIController.instance = null;
-		PlayerController.instance = null;
-	}
-
 	public override void Dispose() { Screen.width = 1280; Screen.height = 720; base.Dispose(); }
 
 	/// <summary>An inactive UI node (RectTransform) with the given components.</summary>

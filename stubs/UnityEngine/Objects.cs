@@ -60,10 +60,6 @@ namespace UnityEngine
 			return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>()
 				.Where(c => !(c is Behaviour) || ((Behaviour)(object)c).enabled).ToArray();
 		}
-		public static Object FindObjectOfType(Type t)
-		{
-			return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).FirstOrDefault(t.IsInstanceOfType);
-		}
 	}
 
 	public sealed class GameObject : Object
@@ -127,7 +123,6 @@ namespace UnityEngine
 		IEnumerable<Component> Live { get { return components.Where(c => !c.destroyed); } }
 		public Component GetComponent(Type t) { return Live.FirstOrDefault(t.IsInstanceOfType); }
 		public T GetComponent<T>() { return Live.OfType<T>().FirstOrDefault(); }
-		public Component GetComponent(string type) { return Live.FirstOrDefault(c => c.GetType().Name == type); }
 		public T[] GetComponents<T>() { return Live.OfType<T>().ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
@@ -164,10 +159,6 @@ namespace UnityEngine
 				received |= Engine.Call(b, method, value, true);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + method + " has no receiver on " + name);
-		}
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (MonoBehaviour b in GetComponentsInChildren<MonoBehaviour>()) Engine.Call(b, method, value, true);
 		}
 
 		public static GameObject Find(string name)
@@ -209,7 +200,6 @@ namespace UnityEngine
 		public void SendMessage(string method) { go.SendMessage(method); }
 		public void SendMessage(string method, object value) { go.SendMessage(method, value); }
 		public void SendMessage(string method, object value, SendMessageOptions options) { go.SendMessage(method, value, options); }
-		public void BroadcastMessage(string method, object value = null) { go.BroadcastMessage(method, value); }
 	}
 
 	public class Transform : Component, IEnumerable

@@ -122,7 +122,6 @@ namespace UnityEngine
 	{
 		public static Vector2 gravity = new Vector2(0, -9.81f);
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public static bool queriesHitTriggers = true;
 		internal const float contactSlop = 0.01f;
 		static HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
 		static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
@@ -185,7 +184,7 @@ namespace UnityEngine
 			return (d - closest).magnitude <= radius;
 		}
 
-		static bool InMask(Collider2D c, int mask) { return (mask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger); }
+		static bool InMask(Collider2D c, int mask) { return (mask & (1 << c.gameObject.layer)) != 0; }
 
 		public static Collider2D OverlapCircle(Vector2 point, float radius) { return OverlapCircle(point, radius, DefaultRaycastLayers); }
 		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask)

@@ -82,7 +82,6 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 		public ParticleSystemSimulationSpace simulationSpace;
 		[NonSerialized] bool playing, paused;
-		[NonSerialized] public int emitted;
 		public bool isPlaying { get { return playing; } }
 		// Unity's "with children" is the default for these calls.
 		public void Play() { Play(true); }

@@ -42,8 +42,8 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	/// <summary>Input of the current frame. The caller sets the next frame's input with Press, PressButton,
-	/// ReleaseButton, SetTouches and mousePosition; it holds for one Engine.Step.</summary>
+	/// <summary>Input of the current frame. The caller sets the next frame's input with Press, Click, SetTouches and
+	/// mousePosition; it holds for one Engine.Step.</summary>
 	public static class Input
 	{
 		static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
@@ -61,8 +61,6 @@ namespace UnityEngine
 			nextButtonsDown.Add(button); nextButtonsUp.Add(button);
 			if (at.HasValue) mousePosition = at.Value;
 		}
-		public static void PressButton(string button) { nextButtonsDown.Add(button); }
-		public static void ReleaseButton(string button) { nextButtonsUp.Add(button); }
 		public static void SetTouches(params Touch[] touches) { next = touches; }
 
 		internal static void BeginFrame()
@@ -107,7 +105,6 @@ namespace UnityEngine
 		public bool allowSceneActivation = true;
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
-		public int priority;
 	}
 
 
@@ -121,7 +118,6 @@ namespace UnityEngine
 		static string pending;
 		static List<AsyncOperation> loading = new List<AsyncOperation>();
 		public static int targetFrameRate = -1;
-		public static bool isQuitting { get; private set; }
 		public static int loadedLevel { get; private set; }
 		public static string loadedLevelName { get { return loadedLevel < scenes.Count ? scenes[loadedLevel] : ""; } }
 
@@ -141,7 +137,6 @@ namespace UnityEngine
 			if (!scenes.Contains(name)) scenes.Add(name);
 			builders[name] = build;
 		}
-		public static IList<string> Scenes { get { return scenes; } }
 
 		public static void LoadLevel(int index) { LoadLevel(scenes[index]); }
 		public static void LoadLevel(string name)
@@ -157,7 +152,7 @@ namespace UnityEngine
 			loading.Add(op);
 			return op;
 		}
-		public static void Quit() { isQuitting = true; }
+		public static void Quit() { }
 
 		internal static void EndFrame()
 		{
@@ -177,7 +172,7 @@ namespace UnityEngine
 			Action build;
 			if (builders.TryGetValue(name, out build) && build != null) build();
 		}
-		internal static void Reset() { scenes.Clear(); builders.Clear(); pending = null; loading.Clear(); loadedLevel = 0; isQuitting = false; }
+		internal static void Reset() { scenes.Clear(); builders.Clear(); pending = null; loading.Clear(); loadedLevel = 0; }
 	}
 
 	/// <summary>Kept in memory; Save writes them to a file in persistentDataPath and they are read back at start.</summary>
@@ -240,13 +235,9 @@ namespace UnityEngine
 	{
 		/// <summary>Errors and exceptions logged so far (game code's exceptions are logged, as Unity does).</summary>
 		public static readonly List<string> errors = new List<string>();
-		public static bool quiet = true;
-		public static void Log(object message) { if (!quiet) Console.WriteLine(message); }
-		public static void LogError(object message) { errors.Add(Convert.ToString(message)); Log(message); }
+		public static void LogError(object message) { errors.Add(Convert.ToString(message)); }
 		public static void LogException(Exception e) { errors.Add(e.ToString()); Console.Error.WriteLine(e); }
-		public static void DrawLine(Vector3 a, Vector3 b) { }
 		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c, float duration) { }
 	}
 
 	public static class Gizmos
