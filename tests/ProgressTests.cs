@@ -1,8 +1,6 @@
 // Jobs 1, 2, 3 and 6 of JOBS.md: progress kept, lives, level progress, settings and flags.
 using System;
 using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
