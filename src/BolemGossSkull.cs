@@ -348,6 +348,7 @@ public class BolemGossSkull : MonoBehaviour
 		// The power is set both in the persistent game state and on the current player, so it
 		// holds after a reload too.
 		GameManager.Instance.PlayerHasFrostBalls = true;
+		GameManager.Instance.SpecialWeaponUnlocked = true;
 		pc.hasFrostBalls = true;
 		// Putting skull and jaw on the Player layer leaves them as loose props the player no
 		// longer counts as enemies.

@@ -46,8 +46,7 @@ public class BossIntroTweener : MonoBehaviour {
 			} else {
 				temp.setEase (easeType);
 			}
-			// Always waits for the base speed, not the per-step speed, before the next leg starts.
-			yield return StartCoroutine (CoroutineUtilities.WaitForRealTime (speed));
+			yield return StartCoroutine (CoroutineUtilities.WaitForRealTime (stepSpeed));
 			yield return StartCoroutine (CoroutineUtilities.WaitForRealTime (stepDelay));
 			stepCount++;
 		}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class DynamicWater : MonoBehaviour {
 	
@@ -196,9 +197,7 @@ public class DynamicWater : MonoBehaviour {
 	{
 		/// The intensity of the wave is variable to simulate natural water motion.
 		float impactSpeed = Random.Range(waveIntensity - waveVariation, waveIntensity + waveVariation);
-		// The upper bound of the int Range is exclusive, so the last node is never an impact
-		// point.
-		int impactPoint = Random.Range(0, velocities.Length-1);
+		int impactPoint = Random.Range(0, velocities.Length);
 
 		//Spawn offscreen, so if waves at regular intervals, player won't notice.
 		if(dir == Direction.Left)
@@ -573,35 +572,32 @@ public class DynamicWater : MonoBehaviour {
 			velocities[index] = velocity;
 			float life = (0.93f + Mathf.Abs(velocity)*0.07f);
 
-			ParticleSystem particleObject = splashParticles.GetComponent<ParticleSystem>();
+			tempSplash = ObjectPool<Transform>.instance.Get(splashParticles.transform).gameObject;
+			ParticleSystem particleObject = tempSplash.GetComponent<ParticleSystem>();
 			
 			/// Tweak water splash effects.
 			particleObject.startSpeed = 8f + 2f * Mathf.Pow(Mathf.Abs(velocity), 0.5f);
 			// This assignment overrides the previous one, so the base speed is 9.
 			particleObject.startSpeed = 9f + 2f * Mathf.Pow(Mathf.Abs(velocity), 0.5f);
 			particleObject.startLifetime = life;
-			// This changes settings on the prefab's ParticleSystem before a pooled instance is
-			// taken.
 			particleObject.startSize = Mathf.Sin(mass * Mathf.PI * 0.5f) * Mathf.Abs(trueVelocity.y/20f);
 			
 			///Display the splash particles at the corresponding point in the water.
 			Vector3 position = new Vector3(xPositions[index], yPositions[index]-0.35f, -5);
-			tempSplash = ObjectPool<Transform>.instance.Get(splashParticles.transform).gameObject;
 			tempSplash.transform.position = position;
 			tempSplash.transform.rotation = Quaternion.identity;
 
-			// Only one splash is tracked, so a new splash replaces tempSplash before the earlier
-			// return runs.
-			Invoke("RemoveSplash", life+0.3f);
+			StartCoroutine(RemoveSplash(tempSplash.transform, life+0.3f));
 		}
 	}
 
 	/// <summary>
-	/// Return the current splash instance to the pool.
+	/// Return a splash instance to the pool after its life.
 	/// </summary>
-	void RemoveSplash()
+	IEnumerator RemoveSplash(Transform splash, float delay)
 	{
-		ObjectPool<Transform>.instance.Add(tempSplash.transform);
+		yield return new WaitForSeconds(delay);
+		ObjectPool<Transform>.instance.Add(splash);
 	}
 
 

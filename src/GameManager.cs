@@ -826,8 +826,7 @@ public class GameManager
 
 	public void ShowInterstitial(){
 		Chartboost.showInterstitial (CBLocation.LevelStart);
-		// The game stays paused until an interstitial failure handler unpauses it, or the caller
-		// does.
+		// The game stays paused until the interstitial closes, is dismissed or fails to load.
 		Pause (true);
 	}
 
@@ -848,10 +847,12 @@ public class GameManager
 	
 	void didDismissInterstitial(CBLocation location) {
 		ShowAds = false;
+		Pause (false);
 	}
 	
 	void didCloseInterstitial(CBLocation location) {
 		ShowAds = false;
+		Pause (false);
 	}
 	
 	void didClickInterstitial(CBLocation location) {
@@ -914,6 +915,7 @@ public class GameManager
 		// This needs Item to be set by BuyCurrency or the end-of-lives panel. The reward comes from the item count, not from
 		// the reward value Chartboost passes in.
 		AddCurrency (Item.Count);
+		FireVideoAdEvent (GetLives (), ShieldCount, GetCurrency ());
 		Item = null;
 		ShopUIController.instance.TweenCurrencyPanel ();
 	}
@@ -1033,6 +1035,7 @@ public class GameManager
 		AudioListener.volume = 1f;
 		// As with Chartboost, this needs Item to be set by BuyCurrency.
 		AddCurrency (Item.Count);
+		FireVideoAdEvent (GetLives (), ShieldCount, GetCurrency ());
 		Item = null;
 		ShopUIController.instance.HideConfirmationWindow ();
 		ShopUIController.instance.TweenCurrencyPanel ();

@@ -52,6 +52,10 @@ public class GameUIController : MonoBehaviour {
   /// <summary> Set the pause menu to hidden on level start. </summary>
   void Start() {
     Resume();
+    if (GameManager.Instance.CheckAdsCounter()) {
+      GameManager.Instance.ShowAds = true;
+      GameManager.Instance.ShowInterstitial();
+    }
   }
 
   void OnApplicationPause(bool pauseStatus)
@@ -270,8 +274,7 @@ public class GameUIController : MonoBehaviour {
   }
 
   public void BuyAndUseShield(GameObject obj){
-    // Needs strictly more than 10000 currency.
-    if (GameManager.Instance.GetCurrency() > 10000) {
+    if (GameManager.Instance.GetCurrency() >= 10000) {
       GameManager.Instance.BuyItem (GameManager.Instance.GetGameItems (2));
       GameManager.Instance.ReduceShieldCount ();
       GameManager.Instance.ShieldOn = true;

@@ -550,8 +550,7 @@ public class HandBoss2 : Enemy
     IEnumerator ShakeFist(float time)
     {
         float temp = 0;
-        // The time argument is ignored. The shake always lasts 5 seconds of scaled time.
-        while (temp < 5f)
+        while (temp < time)
         {
             transform.position = transform.position + Random.insideUnitSphere * 0.02f * Time.timeScale;
             temp += Time.deltaTime * Time.timeScale;

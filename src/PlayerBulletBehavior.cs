@@ -44,9 +44,7 @@ public class PlayerBulletBehavior : MonoBehaviour {
 	void OnTriggerEnter2D(Collider2D obj) {
 		if(LayerMask.LayerToName(obj.gameObject.layer) == "Ground" || LayerMask.LayerToName(obj.gameObject.layer) == "Spikes"
 		   || LayerMask.LayerToName(obj.gameObject.layer) == "Enemy" || LayerMask.LayerToName(obj.gameObject.layer) == "Slippery") {
-			// The int upper bound is exclusive, so the last clip in explosionClips is never
-			// chosen.
-			int whichClip = Random.Range(0, explosionClips.Length-1);
+			int whichClip = Random.Range(0, explosionClips.Length);
 			audio.PlayOneShot(explosionClips[whichClip]);
 			anim.SetBool("Dissipate",true);
 			// Disabling the collider and stopping movement keeps one hit from triggering the

@@ -1185,9 +1185,8 @@ public class PlayerController : MonoBehaviour {
 			float epm = Mathf.Round (soulCurrency / time);
 
 			GameManager.Instance.FireDeathEvent (GameManager.Instance.CurrentLevel.ID, GameManager.Instance.ShieldOn, transform.position, killerName, GameManager.Instance.GetLives (), epm);
-			// Souls become currency only when the network is verified.
-			GameManager.Instance.ConvertSoulsToCurrency (souls);
 		}
+		GameManager.Instance.ConvertSoulsToCurrency (souls);
 		GameUIController.instance.ShowDeathScreen();
 		GameUIController.instance.Pause ();
 

@@ -342,7 +342,7 @@ public class TutorialTweener : MonoBehaviour
                 // tween to current step
                 LTDescr tween = LeanTween.move(rt, step, stepSpeed).setIgnoreTimeScale(true);
                 tween.setEase(easeType);
-                yield return StartCoroutine(CoroutineUtilities.WaitForRealTime(speed));
+                yield return StartCoroutine(CoroutineUtilities.WaitForRealTime(stepSpeed));
 
                 // optional delay per step
                 if (variableStepDelays.Length > 0)

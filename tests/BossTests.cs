@@ -268,7 +268,7 @@ public class BossTests : FightTest
 		}
 		Assert.True(pole.activeSelf);
 		Assert.True(Animate(60, () => Game.PlayerHasFrostBalls, golemClips));
-		Assert.True(pc.hasFrostBalls);
+		Assert.True(pc.hasFrostBalls && Game.SpecialWeaponUnlocked);
 		Assert.False(pole);
 		Assert.NotNull(GameObject.Find("Jaw(Clone)"));
 		Assert.Equal("BolemGossSkull_Dead", Get<Animator>(bgs.gameObject).lastPlayed);

@@ -146,7 +146,7 @@ public class CutSceneTests : StageTest
 	{
 		GameObject intro = Ui("BossIntro", null, typeof(BossTweenController));
 		BossIntroTweener a = Banner(intro.transform, 0.5f, new float[0], new Vector3(0, 100, 0), Vector3.zero);
-		BossIntroTweener b = Banner(intro.transform, 0f, new[] { 1f }, new Vector3(50, 0, 0));
+		BossIntroTweener b = Banner(intro.transform, 0f, new[] { 1f, 0.2f }, new Vector3(50, 0, 0), new Vector3(50, 50, 0));
 		intro.GetComponent<BossTweenController>().tweens = new[] { a, b };
 		GameObject panel = Ui("Buttons", null, typeof(BatchTweener));
 		TweenOnPlay real = Button(panel.transform, true), scaled = Button(panel.transform, false);
@@ -163,6 +163,7 @@ public class CutSceneTests : StageTest
 		Assert.Equal(Color.clear, scaled.GetComponent<Image>().color);
 		Engine.Run(0.8f);
 		Assert.Equal(Vector2.zero, Rt(a.gameObject).anchoredPosition);
+		Assert.Equal(new Vector2(50, 50), Rt(b.gameObject).anchoredPosition);
 		Assert.Empty(Debug.errors);
 	}
 

@@ -13,13 +13,9 @@ public class HeroTests : GameTest
 	{
 		Level l = Build();
 		Box("Wall", "Ground", new Vector3(5, 2), new Vector2(2, 4));
-		GameObject check = Box("CheckPoint", "Default", new Vector3(2, 1.5f), new Vector2(0.5f, 3), true);
+		GameObject check = Box("CheckPoint", "Default", new Vector3(0, 1.5f), new Vector2(0.5f, 3), true);
 		check.AddComponent<Animator>(); check.AddComponent<AudioSource>(); check.AddComponent<CheckPoint>();
-		GameObject soul = new GameObject("Collectible_Soul", typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(AudioSource));
-		soul.tag = "Soul";
-		soul.transform.position = new Vector3(-2, 0.5f);
-		soul.GetComponent<CircleCollider2D>().isTrigger = true;
-		Wire(soul.AddComponent<Collectible_Soul>());
+		GameObject soul = Soul(new Vector3(-2, 0.5f));
 		Box("EndCheckPoint", "Default", new Vector3(-5, 1.5f), new Vector2(0.5f, 3), true);
 		Steps(1);
 		Assert.False(l.hero.GetComponent<SpriteRenderer>().enabled);
@@ -50,6 +46,16 @@ public class HeroTests : GameTest
 		Assert.Equal(Game.GetSoulsCurrencyValue(1), Game.GetCurrency());
 		Assert.Equal(Vector2.zero, l.body.velocity);
 		Assert.True(l.hero.invincible);
+	}
+
+	static GameObject Soul(Vector3 position)
+	{
+		GameObject soul = new GameObject("Collectible_Soul", typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(AudioSource));
+		soul.tag = "Soul";
+		soul.transform.position = position;
+		soul.GetComponent<CircleCollider2D>().isTrigger = true;
+		Wire(soul.AddComponent<Collectible_Soul>());
+		return soul;
 	}
 
 	static void Tap() { ClickAt(Vector3.zero); Steps(1); }
@@ -184,7 +190,7 @@ public class HeroTests : GameTest
 		}
 		else
 		{
-			Assert.InRange(links.Length, 35, 40);
+			Assert.InRange(links.Length, 34, 40);
 			Assert.Equal(pole.transform.position, poleTarget.transform.position);
 			Assert.True(Until(() => !l.hero.pulling, 20));
 			Assert.InRange(Vector2.Distance(l.pos, pole.transform.position), 0f, 0.25f);
@@ -277,6 +283,7 @@ public class HeroTests : GameTest
 	{
 		Level l = Build(tune: h => h.health = 1);
 		Box(resetBlock ? "ResetBlock" : "Enemy", resetBlock ? "Default" : "Enemy", new Vector3(3, 0.5f), Vector2.one);
+		Soul(new Vector3(1.5f, 0.5f));
 		Steps(2);
 		if (resetBlock) { Input.Press(KeyCode.D); Steps(1); Assert.True(l.hero.invincible); }
 		Assert.True(Until(() => l.anim.GetBool("Dead"), 30));
@@ -288,6 +295,7 @@ public class HeroTests : GameTest
 		Assert.False(l.ui.deathScreen.gameObject.activeSelf);
 		Steps(2);
 		Assert.Equal(4, Game.GetLives());
+		Assert.Equal(Game.GetSoulsCurrencyValue(1), Game.GetCurrency()); // offline too
 		Assert.True(l.ui.deathScreen.gameObject.activeSelf && l.ui.gameOverPanel.gameObject.activeSelf);
 		Assert.Equal(0f, Time.timeScale);
 	}

@@ -110,16 +110,19 @@ public class LevelObjectTests : GameTest
 		Assert.Equal(102, mesh.vertices.Length);
 		Assert.Equal(300, mesh.triangles.Length);
 
-		GameObject rock = new GameObject("Rock", typeof(Rigidbody2D), typeof(CircleCollider2D));
-		rock.layer = LayerMask.NameToLayer(layer);
-		rock.transform.position = new Vector3(5.1f, 1);
-		rock.GetComponent<CircleCollider2D>().radius = 0.05f;
-		Rigidbody2D body = rock.GetComponent<Rigidbody2D>();
-		body.gravityScale = 0;
-		body.velocity = new Vector2(0, fall);
+		Rigidbody2D body = null;
+		foreach (float x in new[] { 5.1f, 2.1f })
+		{
+			GameObject rock = new GameObject("Rock", typeof(Rigidbody2D), typeof(CircleCollider2D));
+			rock.layer = LayerMask.NameToLayer(layer);
+			rock.transform.position = new Vector3(x, 1);
+			rock.GetComponent<CircleCollider2D>().radius = 0.05f;
+			body = rock.GetComponent<Rigidbody2D>();
+			body.gravityScale = 0;
+			body.velocity = new Vector2(0, fall);
+		}
 		Steps(10);
 		AudioSource sound = triggers[25].GetComponentInChildren<AudioSource>();
-		ParticleSystem particles = dw.splashParticles.GetComponent<ParticleSystem>();
 		if (splash == 0)
 		{
 			Assert.Empty(triggers.SelectMany(t => t.GetComponentInChildren<AudioSource>().oneShots));
@@ -129,9 +132,10 @@ public class LevelObjectTests : GameTest
 		Assert.Single(sound.oneShots);
 		Assert.Equal(layer == "SpikeBall" ? 0.5f : 1f, sound.pitch);
 		Assert.Equal(layer == "SpikeBall" ? 10f : 1f, body.mass);
+		ParticleSystem particles = poolObj.GetComponentsInChildren<ParticleSystem>().Single(s => Mathf.Abs(s.transform.position.x - 5.2f) < 0.01f);
 		Assert.Equal(9f + 2f * Mathf.Sqrt(-splash), particles.startSpeed, 4);
 		Assert.Equal(0.93f - splash * 0.07f, particles.startLifetime, 4);
-		Assert.Contains(poolObj.GetComponentsInChildren<ParticleSystem>(), s => Mathf.Abs(s.transform.position.x - 5.2f) < 0.01f);
+		Assert.NotEqual(particles.startSpeed, dw.splashParticles.GetComponent<ParticleSystem>().startSpeed);
 		Assert.True(surface.GetPosition(26).y < -0.01f);
 		Steps(10);
 		Assert.True(Mathf.Abs(surface.GetPosition(16).y) > 1e-4f);

@@ -1,5 +1,6 @@
 // Job 9: the level's HUD, pause, victory and death screens, level end buttons, title and music.
 using System;
+using ChartboostSDK;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -94,6 +95,21 @@ public class LevelUITests : UITest
 		Assert.Equal(full, ui.soulCounterParticles.isPlaying);
 		Assert.Equal(souls + "", ui.soulCounterText.text);
 		Assert.Equal("/9", ui.maxSoulsText.text);
+	}
+
+	[Theory, InlineData(true), InlineData(false)]
+	public void EveryThirdLevelStartsPausedOnAnInterstitialUntilItClosesOrFailsToLoad(bool cached)
+	{
+		for (int i = 0; i < 3; i++) Game.CacheInterstitial();
+		Chartboost.SetCached(CBLocation.LevelStart, cached);
+		bool pausedOnAd = false;
+		Action watch = () => pausedOnAd |= Game.ShowAds && Time.timeScale == 0;
+		Engine.FrameEnd += watch;
+		InLevel(1);
+		Engine.FrameEnd -= watch;
+		Assert.True(pausedOnAd);
+		Assert.False(Game.ShowAds);
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Theory, InlineData(true, false), InlineData(false, true)]

@@ -105,6 +105,12 @@ public class MenuTests : UITest
 		m.ToggleCredits(true);
 		Assert.True(m.creditsPanel.activeSelf);
 		Assert.Empty(Debug.errors);
+
+		Game.AddCurrency(77);
+		m.Quit(); // the confirmation's Yes: the progress outlives the process
+		PlayerPrefs.Reload();
+		NewStart();
+		Assert.Equal(77, Game.GetCurrency());
 	}
 
 	[Fact]

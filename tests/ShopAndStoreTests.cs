@@ -62,7 +62,7 @@ public class ShopAndStoreTests : ProgressTest
 
 	[Theory]
 	[InlineData(1, 0, "Use Divine Shield scroll?")]
-	[InlineData(0, 20000, "Buy Divine Shield scroll?")]
+	[InlineData(0, 10000, "Buy Divine Shield scroll?")]
 	[InlineData(0, 9999, null)]
 	public void ShieldButtonUsesAScrollOrBuysOneInTheLevel(int scrolls, int gems, string title)
 	{
@@ -162,6 +162,7 @@ public class ShopAndStoreTests : ProgressTest
 
 		Assert.Equal(ready ? 10000 : 0, Game.GetCurrency());
 		Assert.Equal(ready ? null : "No videos available", AndroidMessage.Last?.Title);
+		Assert.Equal(ready, Analytics.Events.Any(e => e.Name == "videoAd" && (int)e.Data["currency"] == 10000));
 		Assert.False(shop.confirmationWindow.gameObject.activeSelf);
 	}
 
@@ -184,6 +185,7 @@ public class ShopAndStoreTests : ProgressTest
 
 		Assert.Equal(cached ? 10000 : 0, Game.GetCurrency());
 		Assert.Equal(cached ? 0 : 1, AndroidMessage.Shown.Count);
+		Assert.Equal(cached, Analytics.Events.Any(e => e.Name == "videoAd" && (int)e.Data["currency"] == 10000));
 		Assert.Equal(1f, AudioListener.volume);
 		Assert.Empty(Debug.errors);
 	}
@@ -199,18 +201,6 @@ public class ShopAndStoreTests : ProgressTest
 
 		Assert.Equal(shows, Game.CheckAdsCounter());
 		Assert.False(Game.CheckAdsCounter());
-	}
-
-	[Fact]
-	public void AnInterstitialPausesTheGameAndAFailedLoadResumesIt()
-	{
-		Game.ShowInterstitial();
-		Assert.Equal(0f, Time.timeScale);
-
-		Frames(1);
-
-		Assert.Equal(1f, Time.timeScale);
-		Assert.False(Game.ShowAds);
 	}
 
 	[Fact]

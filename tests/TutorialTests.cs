@@ -33,7 +33,8 @@ public class TutorialTests : StageTest
 			tw.targetPosition = new Vector3(50, 0, 0);
 			tw.targetPath = new[] { new Vector3(0, 50, 0), new Vector3(50, 50, 0) };
 			tw.targetScale = new Vector3(2, 2, 1);
-			tw.variableStepSpeeds = tw.variableStepDelays = new float[0];
+			tw.variableStepDelays = new float[0];
+			tw.variableStepSpeeds = kind == TweenType.PathMove ? new[] { 0.6f, 0.1f } : new float[0];
 			g.SetActive(true);
 		}
 		typeof(TutorialController).GetField(type.ToString().ToLower() + "Panel").SetValue(tc, panel);

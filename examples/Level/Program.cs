@@ -2,7 +2,7 @@
 // game's own classes as its scene would hold them, picks the level through GameManager and runs it on the stand-in
 // engine, one frame per line of standard input: key or button names (Space, D, A, F, S, Escape, Fire1), an empty line
 // for a frame with none, a number for that many frames with none. It prints what changed each frame. At the end of
-// input it sends OnApplicationQuit and saves PlayerPrefs, so a second run keeps the progress.
+// input it quits the application, which saves PlayerPrefs, so a second run keeps the progress.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,8 +52,7 @@ public static class LevelExample
 				last = now;
 			}
 		}
-		Engine.SendToAll("OnApplicationQuit");
-		PlayerPrefs.Save();
+		Application.Quit();
 		output.WriteLine("saved: lives " + GameManager.Instance.GetLives() + ", gems " + GameManager.Instance.GetCurrency());
 	}
 

@@ -40,6 +40,8 @@ namespace UnityEngine
 			Time.BeginFrame(deltaTime);
 			Input.BeginFrame();
 			FrameStart?.Invoke();
+			// As in Unity, Start comes before an object's first FixedUpdate, and again for objects the fixed steps made.
+			StartPending();
 			fixedClock += Time.deltaTime;
 			while (fixedClock >= Time.fixedDeltaTime && Time.timeScale > 0)
 			{
@@ -49,8 +51,7 @@ namespace UnityEngine
 				Physics2D.Simulate(Time.fixedDeltaTime);
 				inFixed = false;
 			}
-			foreach (MonoBehaviour b in Behaviours().Where(b => !b.started).ToList())
-				if (b.isActiveAndEnabled && !b.started) { b.started = true; Call(b, "Start", null, false); }
+			StartPending();
 			Broadcast("Update");
 			RunInvokes();
 			RunCoroutines();
@@ -81,6 +82,12 @@ namespace UnityEngine
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); doomed.Clear(); later.Clear();
 			fixedClock = 0; inFrame = false;
 			Time.Reset(); Input.Reset(); Application.Reset(); Physics2D.Reset();
+		}
+
+		static void StartPending()
+		{
+			foreach (MonoBehaviour b in Behaviours().Where(b => !b.started).ToList())
+				if (b.isActiveAndEnabled && !b.started) { b.started = true; Call(b, "Start", null, false); }
 		}
 
 		static IEnumerable<MonoBehaviour> Behaviours()

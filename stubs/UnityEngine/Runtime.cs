@@ -152,7 +152,8 @@ namespace UnityEngine
 			loading.Add(op);
 			return op;
 		}
-		public static void Quit() { }
+		// As the player does when it quits: every behaviour gets OnApplicationQuit, then PlayerPrefs are written.
+		public static void Quit() { Engine.SendToAll("OnApplicationQuit"); PlayerPrefs.Save(); }
 
 		internal static void EndFrame()
 		{
