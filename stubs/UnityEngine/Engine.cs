@@ -1,5 +1,5 @@
 // The stand-in engine's frame loop (not a Unity type): Unity would run this part itself. Engine.Step(delta) advances
-// one frame: input, fixed steps with physics, Start, Update, coroutines and Invoke, LateUpdate, FrameEnd (tweens),
+// one frame: input, Start, fixed steps with physics, Start for what they made, Update, coroutines and Invoke, LateUpdate, FrameEnd (tweens),
 // services' answers (Later), destruction and scene loads. Engine.Reset() empties the scene and the clock for the next test.
 using System;
 using System.Collections;
