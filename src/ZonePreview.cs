@@ -122,7 +122,7 @@ public class ZonePreview : MonoBehaviour {
 			yield return new WaitForSeconds(1.0f);
 			if(zoomOutAtEnd && !readySet) {
 				StartCoroutine("ZoomOut");
-			} else {
+			} else if (!readySet) {
 				CancelPreview();
 			}
 		} else {

@@ -148,5 +148,7 @@ public class CameraTests : StageTest
 		Frames(1);
 		Assert.Equal(skips, pc.GetComponent<SpriteRenderer>().enabled);
 		Assert.Equal(skips ? 2f : 0f, main.offsetX);
+		Frames(110); // the rest of the flight and its second at the last point
+		Assert.Single(pc.GetComponent<Animator>().played, "Spawn");
 	}
 }
