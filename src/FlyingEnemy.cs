@@ -103,6 +103,8 @@ public class FlyingEnemy : MonoBehaviour
         else i--;
 		
 		// Each leg starts a fresh coroutine rather than looping inside this one.
+		// A frame passes first, so legs with nothing to move (a single point) cannot restart it endlessly.
+		yield return null;
 		StartCoroutine ("MoveTowardsFlightPoint", i);
 	}
     

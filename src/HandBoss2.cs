@@ -609,8 +609,8 @@ public class HandBoss2 : Enemy
                 impact.transform.position = new Vector3(hit.point.x, hit.point.y, impact.transform.position.z);
                 Debug.DrawLine(transform.position, hit.point, Color.cyan);
 
-                // If the ray hits nothing, hit.collider is null and this line throws.
-                if (hit.collider.name == "player")
+                // A ray that hits nothing (an open side) has no collider to test.
+                if (hit && hit.collider.name == "player")
                 {
                     Vector2 xDir;
 
@@ -621,7 +621,7 @@ public class HandBoss2 : Enemy
 
                     player.GetComponent<PlayerController>().PushBack(xDir, Vector2.up, player.GetComponent<PlayerController>().jumpForce, "");
                 }
-                if (hit.collider.name.Contains("Red_Ground_Broken") && !redWallInCd)
+                if (hit && hit.collider.name.Contains("Red_Ground_Broken") && !redWallInCd)
                 {
                     redWallInCd = true;
                     StartCoroutine("RedWallHit");

@@ -93,7 +93,7 @@ public class EnemyTests : FightTest
 	public void IcicleDropsWhenTheHeroPassesRightBelow(float x, float y, bool drops)
 	{
 		Hero(x, y);
-		GameObject bat = Bat(4, 3, new Vector2(4, 10));
+		GameObject bat = Bat(4, 3); // no flight points: it hovers where it starts
 		Frames(2);
 		Assert.Equal(drops, bat.transform.Find("FlyingEnemy_Icicle") == null);
 	}

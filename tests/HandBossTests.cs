@@ -171,5 +171,9 @@ public class HandBossTests : FightTest
 		Assert.Equal(!seen, pc.invincible);
 		Animate(1.6f);
 		Assert.False(pc.invincible || boss.cinematic);
+		Object.Destroy(Object.FindObjectsOfType<BoxCollider2D>().First(c => c.transform.position.y == 20).gameObject); // an open roof
+		pc.transform.position = new Vector3(46, 5, 0); // near enough: the hand attacks and sweeps its laser
+		Animate(9);
+		Assert.Empty(Debug.errors);
 	}
 }
