@@ -92,7 +92,7 @@ public class BolemGossSkull : MonoBehaviour
 	// Check for countered bullets
 	void OnTriggerEnter2D(Collider2D obj)
 	{
-		if (obj.gameObject.tag == "CounteredBullet") {
+		if (obj.gameObject.tag == "CounteredBullet" && health > 0) {
 			health--;
 			audio.PlayOneShot (damageClip);
 			// Health starts at 3, so the bar steps 1, 0.67, 0.33, 0; rounding to two places keeps

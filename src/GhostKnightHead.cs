@@ -56,7 +56,7 @@ public class GhostKnightHead : MonoBehaviour {
         while (transform.position != (Vector3)flightPoints[i]) {
             // Speed scales with time scale, so movement halts while paused; the loop ends only on
             // an exact position match, which MoveTowards reaches.
-            transform.position = Vector2.MoveTowards(transform.position, flightPoints[i], maxSpeed * Time.timeScale);
+            transform.position = Vector3.MoveTowards(transform.position, flightPoints[i], maxSpeed * Time.timeScale);
             yield return null;
         }
 

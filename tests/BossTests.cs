@@ -127,7 +127,7 @@ public class BossTests : FightTest
 		GameObject head = At("GhostKnightHead", 4, 3, null, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer), typeof(GhostKnightHead));
 		Get<Rigidbody2D>(head).isKinematic = true;
 		Get<Rigidbody2D>(head).mass = 10;
-		At("P1", 2, 4, head.transform);
+		At("P1", 2, 4, head.transform).transform.position = new Vector3(2, 4, 1); // off the play plane
 		At("P2", 0.8f, 3, head.transform);
 		GameObject boss = At("FrogBoss", 10.4f, 0.5f, null, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(AudioSource),
 			typeof(LineRenderer), typeof(FrogBossController));
@@ -262,6 +262,7 @@ public class BossTests : FightTest
 		for (int stage = 1; stage <= 4; stage++)
 		{
 			for (int hit = 0; hit < 3; hit++) Counter(bgs);
+			Send(bgs.gameObject, "OnTriggerEnter2D", Get<Collider2D>(Object.FindObjectsOfType<BolemGossBullet>().Last(b => b.tag == "CounteredBullet").gameObject)); // one too many
 			if (stage == 4) break;
 			Assert.True(Animate(30, () => bgs.healthBar.fillAmount == 1 && !Get<Collider2D>(bgs.gameObject).enabled, golemClips));
 			Assert.Equal(stage < 3, Object.FindObjectOfType<SpikeBall>() != null);
@@ -270,7 +271,7 @@ public class BossTests : FightTest
 		Assert.True(Animate(60, () => Game.PlayerHasFrostBalls, golemClips));
 		Assert.True(pc.hasFrostBalls && Game.SpecialWeaponUnlocked);
 		Assert.False(pole);
-		Assert.NotNull(GameObject.Find("Jaw(Clone)"));
+		Assert.Single(Engine.Objects, g => g.name == "Jaw(Clone)");
 		Assert.Equal("BolemGossSkull_Dead", Get<Animator>(bgs.gameObject).lastPlayed);
 		Animate(8);
 		Assert.Equal(5f, GameObject.Find("Ice_Door_2").transform.position.y, 3);
