@@ -51,6 +51,7 @@ public class CinemaController : MonoBehaviour
     #endregion
 
     AudioSource collapseAudio;
+    float roofDrop; // how far Collapse has brought the roof down so far
     bool bossMusicOn;
     public GameObject skipText;
 
@@ -111,8 +112,8 @@ public class CinemaController : MonoBehaviour
             bossMusicOn = true;
         }
         GameUIController.instance.FadeOutIn();
-        // The roof drops fast (speed 5) on skip, and only once: firstCinema sets roofCollapsed
-        // after starting its own collapse.
+        // The roof drops fast (speed 5) on skip, and only once: Collapse sets roofCollapsed
+        // when the roof is down, and one cut short by the skip goes on from where it stopped.
         if (!roofCollapsed)
         {
             StartCoroutine("Collapse", 5.0f);
@@ -160,14 +161,14 @@ public class CinemaController : MonoBehaviour
     /// </summary>
     IEnumerator Collapse(float speed)
     {
-        float temp = 0;
         collapseAudio.Play();
-        while (temp < 2)
+        while (roofDrop < 2)
         {
             CollapsingRoof.transform.Translate(0, -speed * Time.deltaTime * Time.timeScale, 0);
-            temp += speed * Time.deltaTime * Time.timeScale;
+            roofDrop += speed * Time.deltaTime * Time.timeScale;
             yield return null;
         }
+        roofCollapsed = true;
         collapseAudio.Stop();
         yield return null;
     }
@@ -453,7 +454,6 @@ public class CinemaController : MonoBehaviour
         temp = 0;
         float step = 1.0f * Time.deltaTime;
         StartCoroutine("Collapse", 1.0f);
-        roofCollapsed = true;
         cc.shakeMagnitude = 0;
         fistBlood.Play();
         yield return new WaitForSeconds(2);

@@ -149,9 +149,10 @@ public class HandBossTests : FightTest
 	}
 
 	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void HandIntroIsSkippedByADoubleTapOrOnceSeen(bool seen)
+	[InlineData(false, false)]
+	[InlineData(false, true)] // while the roof comes down
+	[InlineData(true, false)]
+	public void HandIntroIsSkippedByADoubleTapOrOnceSeen(bool seen, bool late)
 	{
 		Game.PlayHandIntro = !seen;
 		Arena();
@@ -159,7 +160,8 @@ public class HandBossTests : FightTest
 		if (!seen)
 		{
 			Enter("bossTrigger");
-			Animate(2);
+			Animate(late ? 40 : 2, () => !cinema.Arm.activeSelf);
+			Animate(late ? 1 : 0);
 			Input.Click("Fire1");
 			Frames(1);
 			Input.Click("Fire1");
@@ -171,6 +173,7 @@ public class HandBossTests : FightTest
 		Assert.Equal(!seen, pc.invincible);
 		Animate(1.6f);
 		Assert.False(pc.invincible || boss.cinematic);
+		Assert.Equal(23f, cinema.CollapsingRoof.transform.position.y, 0.2f);
 		Object.Destroy(Object.FindObjectsOfType<BoxCollider2D>().First(c => c.transform.position.y == 20).gameObject); // an open roof
 		pc.transform.position = new Vector3(46, 5, 0); // near enough: the hand attacks and sweeps its laser
 		Animate(9);
