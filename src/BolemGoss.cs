@@ -351,7 +351,7 @@ public class BolemGoss : MonoBehaviour {
 
 	IEnumerator LowerSpikePillars() {
 		Vector3 spikeRackEndPosition = Vector3.zero;
-		while (spikeRackTransform.position.y < 12.0f) {
+		while (spikeRackTransform.position != spikeRackEndPosition) {
 			spikeRackTransform.position = Vector3.MoveTowards(spikeRackTransform.position, spikeRackEndPosition , 1.0f * Time.timeScale);
 			yield return null;
 		}

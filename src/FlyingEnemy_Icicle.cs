@@ -62,7 +62,7 @@ public class FlyingEnemy_Icicle : MonoBehaviour
     }
     
     /// <summary>
-    /// Gravity is cleared so the icicle stays in place while the break animation plays.
+    /// Gravity and velocity are cleared so the icicle stays in place while the break animation plays.
     /// </summary>
     private void Disable()
     {
@@ -70,6 +70,7 @@ public class FlyingEnemy_Icicle : MonoBehaviour
             collider.enabled = false;
         
         rigidbody.gravityScale = 0;
+        rigidbody.velocity = Vector2.zero;
         audio.PlayOneShot (audio.clip);
         anim.Play ("BolemGossBullet_Break");
     }

@@ -71,6 +71,7 @@ public class FrogMiniBossBullet : MonoBehaviour {
 			newTarget.SetActive(true);
 			newTarget.transform.position= new Vector2(endPosition.x, endPosition.y + 0.2f);
 			newTarget.transform.rotation= Quaternion.identity;
+			newTargetScript.rotationSpeed = 5;
 		}
 
 		while (Time.time < timeStamp + timeToTravel) {
@@ -123,12 +124,11 @@ public class FrogMiniBossBullet : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Runs from the Dissipate animation; re-enables the collider for reuse and returns both bullet
-	/// and marker to the pool.
+	/// Runs from the Dissipate animation; re-enables the collider for reuse and returns the bullet
+	/// to the pool. Its marker, hidden by Dissipate, stays with it, so no other bullet takes it.
 	/// </summary>
 	void Disable() {
 		collider.enabled = true;
-		ObjectPool<Transform>.instance.Add(newTarget.transform);
 		ObjectPool<Transform>.instance.Add(gameObject.transform);
 	}
 

@@ -568,12 +568,11 @@ public class HandBoss2 : Enemy
         ParticleSystem laserParticles = laser.GetComponent<ParticleSystem>();
 
         laserAudio.clip = shootSound;
-        // step uses the deltaTime of this single frame for the whole approach, so the travel speed
-        // depends on the frame rate at the moment the ultimate starts.
-        float step = FistSpeed * Time.deltaTime;
+        // The approach moves FistSpeed units per second of scaled time.
+        float step = FistSpeed;
         while (transform.position != (Vector3)UltimatePosition[phase])
         {
-            transform.position = Vector3.MoveTowards(transform.position, UltimatePosition[phase], step * Time.timeScale);
+            transform.position = Vector3.MoveTowards(transform.position, UltimatePosition[phase], step * Time.deltaTime * Time.timeScale);
             yield return null;
         }
 

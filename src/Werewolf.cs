@@ -222,6 +222,8 @@ public class Werewolf : MonoBehaviour {
 			foreach(CircleCollider2D collider in  colliders) {
 				collider.enabled = false;
 			}
+			// Stops the crouch or jump; the end of a jump would turn the colliders back on.
+			StopAllCoroutines();
 			
 			//Play die sound and self destruct
 			audio.PlayOneShot(deathClip);
