@@ -1022,12 +1022,14 @@ public class GameManager
 
 	//send ad to unity ads instance and calls the command from there
 	void ShowUnityAd(){
-		// A true result from ShowAd grants the reward straight away.
-		if (UnityAdsManager.instance.ShowAd ()) {
+		// ShowAd hands on the ad's result when the ad closes: only a finished ad grants the reward.
+		UnityAdsManager.instance.ShowAd (finished => {
+		if (finished) {
 			FinishedVideoAdHandler(); 
 		} else {
 			NoUnityAdHandler();
 		}
+		});
 	}
 
 	//player gets the reward-used when successfully viewed an ad

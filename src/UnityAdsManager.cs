@@ -22,7 +22,9 @@ public class UnityAdsManager : MonoBehaviour {
 		}
 	}
 	
-	public bool ShowAd() {
+	// The ad's result comes back when the ad closes, on a later frame: resultHandler is then told whether it
+	// finished (and at once that it did not, when no ad was ready). Returns whether an ad was shown.
+	public bool ShowAd(System.Action<bool> resultHandler) {
 			
 		adFinished = true;
 		
@@ -44,12 +46,14 @@ public class UnityAdsManager : MonoBehaviour {
 					adFinished = false;
 					break;
 				}
+				resultHandler (adFinished);
 			};
 			// Show with default zone and using callback
 			UnityEngine.Advertisements.Advertisement.Show (null, options);
-			return adFinished;
+			return true;
 		} 
 		// No ad was shown because none was ready.
+		resultHandler (false);
 		return false;
 	}	
 }

@@ -148,21 +148,24 @@ public class ShopAndStoreTests : ProgressTest
 	}
 
 	[Theory]
-	[InlineData(true)]
-	[InlineData(false)]
-	public void AVideoAdInTheShopPaysGemsOrSaysThereAreNone(bool ready)
+	[InlineData(true, ShowResult.Finished)]
+	[InlineData(false, ShowResult.Finished)]
+	[InlineData(true, ShowResult.Skipped)]
+	public void AVideoAdInTheShopPaysGemsOrSaysThereAreNone(bool ready, ShowResult result)
 	{
 		ShopUIController shop = Shop();
 		Make("UnityAds", null, typeof(UnityAdsManager)).SetActive(true);
-		Advertisement.SetReady(ready);
+		Advertisement.SetReady(ready, result);
 
 		shop.ShowCurrencyConfirmation(0);
 		Assert.Equal(("Watch video ad", "Get 10000"), (shop.confirmationWindow.itemTitle.text, shop.confirmationWindow.itemPrice.text));
 		shop.confirmationWindow.BuyItem();
+		Frames(1); // the ad closes
+		bool paid = ready && result == ShowResult.Finished;
 
-		Assert.Equal(ready ? 10000 : 0, Game.GetCurrency());
-		Assert.Equal(ready ? null : "No videos available", AndroidMessage.Last?.Title);
-		Assert.Equal(ready, Analytics.Events.Any(e => e.Name == "videoAd" && (int)e.Data["currency"] == 10000));
+		Assert.Equal(paid ? 10000 : 0, Game.GetCurrency());
+		Assert.Equal(paid ? null : "No videos available", AndroidMessage.Last?.Title);
+		Assert.Equal(paid, Analytics.Events.Any(e => e.Name == "videoAd" && (int)e.Data["currency"] == 10000));
 		Assert.False(shop.confirmationWindow.gameObject.activeSelf);
 	}
 

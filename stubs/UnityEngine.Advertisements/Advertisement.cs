@@ -1,5 +1,6 @@
 // Stands in for Unity Ads (namespace UnityEngine.Advertisements). No ad is ready unless a test calls
-// Advertisement.SetReady; Show then calls back at once with the set result (Finished by default).
+// Advertisement.SetReady; Show then calls back with the set result (Finished by default) on a later frame
+// (UnityEngine.Engine.Later), when the ad has closed, as on the device.
 namespace UnityEngine.Advertisements
 {
     public enum ShowResult { Failed, Skipped, Finished }
@@ -44,7 +45,7 @@ namespace UnityEngine.Advertisements
         public static void Show(string placementId, ShowOptions options)
         {
             ShowResult shown = ready ? result : ShowResult.Failed;
-            if (options != null && options.resultCallback != null) options.resultCallback(shown);
+            if (options != null && options.resultCallback != null) Engine.Later(() => options.resultCallback(shown));
         }
     }
 }
