@@ -38,8 +38,8 @@ public class MapScreen_DragMap : MonoBehaviour, IBeginDragHandler, IDragHandler 
 
 
 		Vector3 dragPosition = this.startPosition + offset;
-		dragPosition.y = Mathf.Clamp (dragPosition.y, ((cam.transform.position.y - (cam.transform.position.y + (this.transform.GetComponent<Image> ().flexibleHeight / 2f) - cam.GetComponent<Camera> ().orthographicSize))), ((cam.transform.position.y + (cam.transform.position.y + (this.transform.GetComponent<Image> ().flexibleHeight / 2f) - cam.GetComponent<Camera> ().orthographicSize))));
-		dragPosition.x = Mathf.Clamp (dragPosition.x, ((cam.transform.position.x - (cam.transform.position.x + (this.transform.GetComponent<Image> ().flexibleWidth / 2f)  - cam.GetComponent<Camera> ().orthographicSize* 1.75f))), ((cam.transform.position.x + (cam.transform.position.x + (this.transform.GetComponent<Image> ().flexibleWidth / 2f)  - cam.GetComponent<Camera> ().orthographicSize* 1.75f))));
+		dragPosition.y = Mathf.Clamp (dragPosition.y, ((cam.transform.position.y - ((this.transform.GetComponent<Image> ().rectTransform.rect.height / 2f) - cam.GetComponent<Camera> ().orthographicSize))), ((cam.transform.position.y + ((this.transform.GetComponent<Image> ().rectTransform.rect.height / 2f) - cam.GetComponent<Camera> ().orthographicSize))));
+		dragPosition.x = Mathf.Clamp (dragPosition.x, ((cam.transform.position.x - ((this.transform.GetComponent<Image> ().rectTransform.rect.width / 2f)  - cam.GetComponent<Camera> ().orthographicSize* 1.75f))), ((cam.transform.position.x + ((this.transform.GetComponent<Image> ().rectTransform.rect.width / 2f)  - cam.GetComponent<Camera> ().orthographicSize* 1.75f))));
 		transform.position = dragPosition;
 
 

@@ -230,6 +230,7 @@ public class MapTests : UITest
 		cam.transform.position = new Vector3(20, 10, -10);
 		cam.SetActive(true);
 		GameObject g = UI("Map", null, typeof(Image));
+		((RectTransform)g.transform).sizeDelta = new Vector2(60, 40); // bounds: camera ± (half size - half view)
 		MapScreen_DragMap drag = Wire<MapScreen_DragMap>(g);
 		drag.cam = cam;
 		drag.shouldReturn = true;
@@ -245,7 +246,7 @@ public class MapTests : UITest
 		Assert.Equal(new Vector3(24, 12, 0), g.transform.position);
 		Input.mousePosition = new Vector3(200, 200, 0);
 		drag.OnDrag(e);
-		Assert.Equal(new Vector3(30.75f, 14.5f, 0), g.transform.position);
+		Assert.Equal(new Vector3(41.25f, 25, 0), g.transform.position);
 		drag.OnEndDrag(e);
 		Assert.Equal(new Vector3(20, 10, 0), g.transform.position);
 		drag.LevelInfo.SetActive(true);
