@@ -87,11 +87,14 @@ public class GameUIController : MonoBehaviour {
 
   /// <summary> Set the number of health bars displayed. Shows less when lower. </summary>
   public void SetHP(int hp) {
-    // Three or more hp means all health bars are in place; anything above three is shown as
+    // Three or more hp puts all health bars in place; anything above three is shown as
     // shields, so 5 hp lights the first two shields.
-    if (hp == 3) {
+    if (hp >= 3) {
       foreach(ParticleSystem shield in shields) {
        shield.gameObject.SetActive(false);
+      }
+      foreach(RectTransform bar in healthBars) {
+        bar.gameObject.SetActive(true);
       }
     }
     if (hp > 3) {

@@ -83,6 +83,11 @@ public class LevelUITests : UITest
 		Assert.Equal(0, On(ui.shields));
 		ui.SetHP(1);
 		Assert.Equal(1, On(ui.healthBars));
+		ui.SetHP(3);
+		Assert.Equal(3, On(ui.healthBars));
+		ui.SetHP(2);
+		ui.SetHP(6); // a shield
+		Assert.Equal((3, 3), (On(ui.healthBars), On(ui.shields)));
 	}
 
 	[Theory, InlineData(2, 0, false), InlineData(3, 1, false), InlineData(6, 2, false), InlineData(9, 0, true)]
