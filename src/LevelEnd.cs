@@ -35,7 +35,7 @@ public class LevelEnd : MonoBehaviour {
 			StartCoroutine("LoadNextSeq");
 		}
 		else {
-			LoadMapScene();
+			StartCoroutine("LoadMapSeq");
 		}
 	}
 

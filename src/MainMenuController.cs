@@ -89,8 +89,9 @@ public class MainMenuController : MonoBehaviour
 
     void Update()
     {
-        // Back is ignored while the shop is open; otherwise it leaves the map, or asks to quit.
-        if (Input.GetKeyDown(KeyCode.Escape) && !GameManager.Instance.Shop)
+        // Back is ignored while the shop is open or the map is being revealed; otherwise it leaves the
+        // map, or asks to quit.
+        if (Input.GetKeyDown(KeyCode.Escape) && !GameManager.Instance.Shop && !sequencePlaying)
         {
             if (mapVisible)
             {

@@ -90,7 +90,7 @@ public class TutorialTweener : MonoBehaviour
         tweening = true;
 
         // set to start alpha 
-        Color startColor = Color.white;
+        Color startColor = img.color;
         startColor.a = startAlpha;
         img.color = startColor;
 
@@ -134,7 +134,7 @@ public class TutorialTweener : MonoBehaviour
             {
 
                 // reset to start alpha
-                Color temp = Color.white;
+                Color temp = img.color;
                 temp.a = startAlpha;
                 img.color = temp;
 
@@ -168,7 +168,7 @@ public class TutorialTweener : MonoBehaviour
         yield return StartCoroutine(CoroutineUtilities.WaitForRealTime(returnDelay));
 
         // reset alpha
-        Color temp = Color.white;
+        Color temp = img.color;
         temp.a = startAlpha;
         img.color = temp;
     }
@@ -219,7 +219,7 @@ public class TutorialTweener : MonoBehaviour
             while (true)
             {
                 // reset to start scale
-                rt.localScale = Vector3.one;
+                rt.localScale = startScale;
 
                 // tween to end
                 tween = LeanTween.scale(rt, targetScale, speed).setIgnoreTimeScale(true);
