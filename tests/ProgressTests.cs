@@ -151,7 +151,7 @@ public class ProgressTests : ProgressTest
 
 		Engine.SendToAll("OnApplicationQuit");
 		PlayerPrefs.Reload();
-		Assert.InRange(PlayerPrefs.GetFloat("gameTimer"), 300f, 301f);
+		Assert.InRange(PlayerPrefs.GetFloat("gameTimer"), 300f, 302f); // the stored date drops its fraction of a second
 	}
 
 	[Theory]
