@@ -304,9 +304,9 @@ public class DynamicWater : MonoBehaviour {
 		}
 		
 		Vector2[] uvs = new Vector2[vertices.Length];
-		// Ten vertices make one UV cycle; for example, 51 nodes give 102 vertices, 10 cycles and
-		// hPerCycle 10.
-		int totalUvVertices = (vertices.Length-2)/10;
+		// Ten vertices make one UV cycle (a shorter body still gets one); for example, 51 nodes give
+		// 102 vertices, 10 cycles and hPerCycle 10.
+		int totalUvVertices = Mathf.Max(1, (vertices.Length-2)/10);
 		float hPerCycle = (vertices.Length-2)/totalUvVertices;
 		int j = 0;
 		float division = 1f/hPerCycle;
@@ -487,8 +487,8 @@ public class DynamicWater : MonoBehaviour {
 		/// Do 8 times to spread out force across all nodes.
 		float[] leftDeltas = new float[xPositions.Length];
 		float[] rightDeltas = new float[xPositions.Length];
-		// Eight passes carry a disturbance up to 8 nodes per update. The deltas saved in the last
-		// pass are the ones applied to heights below.
+		// Eight passes carry a disturbance up to 8 nodes per update. Each pass applies its deltas
+		// to the heights, so the next pass spreads from the new heights.
 		for(int j = 0; j < 8;j++){
 			for(int i = 0; i < xPositions.Length;i++)
 			{
@@ -503,18 +503,18 @@ public class DynamicWater : MonoBehaviour {
 					velocities[i+1] += rightDeltas[i];
 				}
 			}
-		}
 		
-		/// Update the mesh with new positions
-		for(int i = 0; i < xPositions.Length; i++)
-		{
-			if(i > 0)
+			/// Update the mesh with new positions
+			for(int i = 0; i < xPositions.Length; i++)
 			{
-				yPositions[i-1] += leftDeltas[i];
-			}
-			if(i < xPositions.Length - 1)
-			{
-				yPositions[i+1] += rightDeltas[i];
+				if(i > 0)
+				{
+					yPositions[i-1] += leftDeltas[i];
+				}
+				if(i < xPositions.Length - 1)
+				{
+					yPositions[i+1] += rightDeltas[i];
+				}
 			}
 		}
 

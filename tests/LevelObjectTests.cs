@@ -98,8 +98,12 @@ public class LevelObjectTests : GameTest
 		dw.splashAudioObject.transform.SetParent(prefabs.transform);
 		dw.splashParticles = new GameObject("Splash", typeof(ParticleSystem));
 		dw.splashParticles.transform.SetParent(prefabs.transform);
+		DynamicWater narrow = Object.Instantiate(water).GetComponent<DynamicWater>();
+		narrow.width = 1; narrow.waterResolution = 4; // 4 edges: 10 vertices, less than one UV cycle
+		narrow.gameObject.SetActive(true);
 		water.SetActive(true);
 		Steps(1);
+		Assert.Equal(10, narrow.GetComponentInChildren<MeshFilter>().mesh.vertices.Length);
 		LineRenderer surface = water.GetComponent<LineRenderer>();
 		Assert.Equal(51, surface.positionCount);
 		Assert.All(surface.positions, v => Assert.Equal(0f, v.y, 4));
@@ -137,6 +141,7 @@ public class LevelObjectTests : GameTest
 		Assert.Equal(0.93f - splash * 0.07f, particles.startLifetime, 4);
 		Assert.NotEqual(particles.startSpeed, dw.splashParticles.GetComponent<ParticleSystem>().startSpeed);
 		Assert.True(surface.GetPosition(26).y < -0.01f);
+		Assert.True(surface.GetPosition(35).y < -1e-5f); // eight spreading passes an update carry the wave on
 		Steps(10);
 		Assert.True(Mathf.Abs(surface.GetPosition(16).y) > 1e-4f);
 		Steps(60);
