@@ -46,7 +46,7 @@ public class UVScrollingTest : MonoBehaviour {
 
 	void Update () {
 		Vector2 curOffset = GetComponent<Renderer> ().material.mainTextureOffset;
-		GetComponent<Renderer> ().material.mainTextureOffset = Vector2.Lerp(defaultOffset, lerpTarget, step);
-		step = curOffset.x/lerpTarget.x;
+		GetComponent<Renderer> ().material.mainTextureOffset = Vector2.Lerp(curOffset, lerpTarget, step);
+		step = speed * Time.deltaTime;
 	}
 }

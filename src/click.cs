@@ -22,6 +22,7 @@ public class click : MonoBehaviour {
 			
 			if(coll != null&&coll.name=="pole"){
 				GetComponent<Rigidbody2D>().position=coll.transform.position;
+				GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 				hang = true;
 				jumped = false;
 				GetComponent<Rigidbody2D>().isKinematic = true;

@@ -148,19 +148,20 @@ public class LevelObjectTests : GameTest
 		Assert.Empty(poolObj.GetComponentsInChildren<ParticleSystem>());
 	}
 
-	[Fact]
-	public void UVScrollingSwingsTheTextureOffsetTowardsMaxThenTowardsMin()
+	[Theory, InlineData(0f), InlineData(0.5f)]
+	public void UVScrollingSwingsTheTextureOffsetTowardsMaxThenTowardsMin(float start)
 	{
 		GameObject g = Make("Surface", null, typeof(MeshRenderer));
-		g.GetComponent<MeshRenderer>().sharedMaterial = new Material { mainTextureOffset = new Vector2(0.5f, 0) };
+		g.GetComponent<MeshRenderer>().sharedMaterial = new Material { mainTextureOffset = new Vector2(start, 0) };
 		UVScrollingTest uv = Add<UVScrollingTest>(g);
 		uv.max = 0.2f;
 		uv.min = -0.2f;
+		uv.speed = 12f;
 		g.SetActive(true);
 		Material m = g.GetComponent<Renderer>().material;
 		Frames(40);
-		Assert.Equal(0.7f, m.mainTextureOffset.x, 3);
-		Assert.True(Until(() => m.mainTextureOffset.x < 0.31f, 300));
+		Assert.Equal(start + 0.2f, m.mainTextureOffset.x, 3);
+		Assert.True(Until(() => m.mainTextureOffset.x < start - 0.19f, 300));
 	}
 
 	[Fact]
@@ -187,9 +188,11 @@ public class LevelObjectTests : GameTest
 		Assert.Equal(0f, push(new Vector3(0, -3)));
 		push(new Vector3(-3, 3));
 		Assert.False(body.isKinematic);
+		body.velocity = new Vector2(0, -5); // falling as it takes the pole
 		push(new Vector3(3, 3));
 		Assert.True(body.isKinematic);
 		Assert.Equal(new Vector2(3, 3), body.position);
+		Assert.Equal(Vector2.zero, body.velocity);
 		Assert.Equal(0f, push(new Vector3(0, -3)));
 		push(new Vector3(-3, 3));
 		Assert.False(body.isKinematic);
