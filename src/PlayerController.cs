@@ -321,8 +321,8 @@ public class PlayerController : MonoBehaviour {
 		rigidbody.velocity = v;
 
 		// GetBounds index 0 is compared as the left limit and index 2 as the right. Passing either
-		// one starts a 10-unit cinematic dash back inside.
-		if (camCon2.limitCamera) {
+		// one starts a 10-unit cinematic dash back inside, once: not again while its stop is pending.
+		if (camCon2.limitCamera && !IsInvoking ("ToggleStop")) {
 
 			if (transform.position.x <= camCon2.GetBounds () [0]) {
 				StartCinematicDash (true, 10f);

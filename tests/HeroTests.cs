@@ -131,6 +131,22 @@ public class HeroTests : GameTest
 	}
 
 	[Fact]
+	public void PastACameraLimitTheHeroDashesBackOnceStopsAMomentAndRunsOn()
+	{
+		Level l = Build(new Vector3(11, 0.5f));
+		GameObject border = new GameObject("Border", typeof(SpriteRenderer));
+		border.tag = "Background_Back_Child";
+		border.transform.localScale = new Vector3(20, 20, 1); // the limits at x -10 and 10
+		GameObject.Find("BackgroundCamera").GetComponent<CameraController>().limitCamera = true;
+		Steps(40);
+		Assert.Single(l.hero.mainAudio.oneShots, l.hero.dashClip);
+		Assert.InRange(l.pos.x, 0.5f, 1.5f);
+		Assert.True(l.anim.GetBool("Stop"));
+		Steps(15); // a second after the limit
+		Assert.Equal(-5f, l.body.velocity.x, 3);
+	}
+
+	[Fact]
 	public void DashLeavesFadingAfterImagesHasACooldownOnTheGaugeAndWaitsOutSlowMotion()
 	{
 		Level l = Build();
