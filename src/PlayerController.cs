@@ -117,6 +117,7 @@ public class PlayerController : MonoBehaviour {
 	private bool createAfterImages;
 	private bool gameUIActive;
 	private bool paused;
+	private bool endPositionIsTarget;
 
 	private int souls;
 	private int maxSouls;
@@ -336,11 +337,15 @@ public class PlayerController : MonoBehaviour {
 
 	void Update () {
 		Collider2D objectInWhipRange;
-		bool endPositionIsTarget = false;
 
 		if (paused) {
 			runDust.Stop ();
 			runAudio.Stop ();
+		}
+
+		// The swipe mark lasts as long as its touch, even while stopped or dashing.
+		if (Input.touchCount == 0 || Input.GetTouch (0).phase == TouchPhase.Began) {
+			endPositionIsTarget = false;
 		}
 
 		if (!stop && !invincible && !paused) {
@@ -355,9 +360,10 @@ public class PlayerController : MonoBehaviour {
 					// A swipe counts once the finger has moved more than 50 pixels from where the
 					// touch began. The larger axis decides its kind: up shoots, down toggles
 					// gliding, and sideways turns or dashes.
-					if (distance > 50f) {
-						// Set so the Fire1 handling below skips this frame. Otherwise the same
-						// touch could also act as a mouse release.
+					if (distance > 50f && !endPositionIsTarget) {
+						// Kept while the touch lasts, so the swipe acts once and the Fire1 handling
+						// below skips the rest of the touch. Otherwise the same touch could also act
+						// as a mouse release when the finger lifts.
 						endPositionIsTarget = true;
 
 						if (Mathf.Abs (swipeStartPosition.y - swipeEndPosition.y) > Mathf.Abs (swipeStartPosition.x - swipeEndPosition.x)) {

@@ -186,12 +186,18 @@ public static class HeroScene
 	/// <summary>A "Fire1" click (press and release) in the next frame at a world point, through Camera.main.</summary>
 	public static void ClickAt(Vector3 world) { Input.Click("Fire1", Camera.main.WorldToScreenPoint(world)); }
 
-	/// <summary>A one-finger swipe in screen pixels: it begins in one frame and moves in the next.</summary>
+	/// <summary>A one-finger swipe in screen pixels: it begins in one frame, moves to `to` in the next, as far again
+	/// in a third, and lifts in a fourth (with the "Fire1" release a device gives for it).</summary>
 	public static void Swipe(Vector2 from, Vector2 to)
 	{
 		Input.SetTouches(new Touch { phase = TouchPhase.Began, position = from });
 		Engine.Step(Dt);
 		Input.SetTouches(new Touch { phase = TouchPhase.Moved, position = to, deltaPosition = to - from });
+		Engine.Step(Dt);
+		Input.SetTouches(new Touch { phase = TouchPhase.Moved, position = to * 2 - from, deltaPosition = to - from });
+		Engine.Step(Dt);
+		Input.SetTouches(new Touch { phase = TouchPhase.Ended, position = to * 2 - from });
+		Input.Click("Fire1", to * 2 - from);
 		Engine.Step(Dt);
 	}
 
