@@ -232,7 +232,7 @@ public class PlayerController : MonoBehaviour {
 			// Stopping with S brakes gradually by 0.1 per physics step. ToggleStop zeroes maxSpeed
 			// at once instead.
 			if (stop && maxSpeed > 0f) {
-				maxSpeed -= 0.1f;
+				maxSpeed = Mathf.Max (0f, maxSpeed - 0.1f);
 			}
 
 			doubleJumpUsed = false;
@@ -764,6 +764,7 @@ public class PlayerController : MonoBehaviour {
 		StopCoroutine ("WhipPull");
 		invincible = false;
 		pulling = false;
+		createAfterImages = false;
 		doubleJumpUsed = false;
 		rigidbody.gravityScale = defaultGravity;
 		anim.SetBool ("Dash", false);
@@ -1042,7 +1043,7 @@ public class PlayerController : MonoBehaviour {
 				ToggleStop ();
 
 				if (InternetReachabilityVerifier.Instance.status == InternetReachabilityVerifier.Status.NetVerified) {
-					GameManager.Instance.FireVictoryEvent (GameManager.Instance.CurrentLevel.ID, souls, souls == maxSouls, GameManager.Instance.ShieldOn, (int)time, soulCurrency, epm);
+					GameManager.Instance.FireVictoryEvent (GameManager.Instance.CurrentLevel.ID, souls, souls == maxSouls, shieldActive, (int)time, soulCurrency, epm);
 				}
 
 				GameUIController.instance.ShowVictoryScreen(souls, soulCurrency);
@@ -1190,7 +1191,7 @@ public class PlayerController : MonoBehaviour {
 			int soulCurrency = GameManager.Instance.GetSoulsCurrencyValue (souls);
 			float epm = Mathf.Round (soulCurrency / time);
 
-			GameManager.Instance.FireDeathEvent (GameManager.Instance.CurrentLevel.ID, GameManager.Instance.ShieldOn, transform.position, killerName, GameManager.Instance.GetLives (), epm);
+			GameManager.Instance.FireDeathEvent (GameManager.Instance.CurrentLevel.ID, shieldActive, transform.position, killerName, GameManager.Instance.GetLives (), epm);
 		}
 		GameManager.Instance.ConvertSoulsToCurrency (souls);
 		GameUIController.instance.ShowDeathScreen();
