@@ -117,6 +117,7 @@ public class PlayerController : MonoBehaviour {
 	private bool createAfterImages;
 	private bool gameUIActive;
 	private bool paused;
+	private bool endPositionIsTarget;
 
 	private int souls;
 	private int maxSouls;
@@ -231,7 +232,7 @@ public class PlayerController : MonoBehaviour {
 			// Stopping with S brakes gradually by 0.1 per physics step. ToggleStop zeroes maxSpeed
 			// at once instead.
 			if (stop && maxSpeed > 0f) {
-				maxSpeed -= 0.1f;
+				maxSpeed = Mathf.Max (0f, maxSpeed - 0.1f);
 			}
 
 			doubleJumpUsed = false;
@@ -321,8 +322,8 @@ public class PlayerController : MonoBehaviour {
 		rigidbody.velocity = v;
 
 		// GetBounds index 0 is compared as the left limit and index 2 as the right. Passing either
-		// one starts a 10-unit cinematic dash back inside.
-		if (camCon2.limitCamera) {
+		// one starts a 10-unit cinematic dash back inside, once: not again while its stop is pending.
+		if (camCon2.limitCamera && !IsInvoking ("ToggleStop")) {
 
 			if (transform.position.x <= camCon2.GetBounds () [0]) {
 				StartCinematicDash (true, 10f);
@@ -336,11 +337,15 @@ public class PlayerController : MonoBehaviour {
 
 	void Update () {
 		Collider2D objectInWhipRange;
-		bool endPositionIsTarget = false;
 
 		if (paused) {
 			runDust.Stop ();
 			runAudio.Stop ();
+		}
+
+		// The swipe mark lasts as long as its touch, even while stopped or dashing.
+		if (Input.touchCount == 0 || Input.GetTouch (0).phase == TouchPhase.Began) {
+			endPositionIsTarget = false;
 		}
 
 		if (!stop && !invincible && !paused) {
@@ -355,9 +360,10 @@ public class PlayerController : MonoBehaviour {
 					// A swipe counts once the finger has moved more than 50 pixels from where the
 					// touch began. The larger axis decides its kind: up shoots, down toggles
 					// gliding, and sideways turns or dashes.
-					if (distance > 50f) {
-						// Set so the Fire1 handling below skips this frame. Otherwise the same
-						// touch could also act as a mouse release.
+					if (distance > 50f && !endPositionIsTarget) {
+						// Kept while the touch lasts, so the swipe acts once and the Fire1 handling
+						// below skips the rest of the touch. Otherwise the same touch could also act
+						// as a mouse release when the finger lifts.
 						endPositionIsTarget = true;
 
 						if (Mathf.Abs (swipeStartPosition.y - swipeEndPosition.y) > Mathf.Abs (swipeStartPosition.x - swipeEndPosition.x)) {
@@ -758,6 +764,7 @@ public class PlayerController : MonoBehaviour {
 		StopCoroutine ("WhipPull");
 		invincible = false;
 		pulling = false;
+		createAfterImages = false;
 		doubleJumpUsed = false;
 		rigidbody.gravityScale = defaultGravity;
 		anim.SetBool ("Dash", false);
@@ -1036,7 +1043,7 @@ public class PlayerController : MonoBehaviour {
 				ToggleStop ();
 
 				if (InternetReachabilityVerifier.Instance.status == InternetReachabilityVerifier.Status.NetVerified) {
-					GameManager.Instance.FireVictoryEvent (GameManager.Instance.CurrentLevel.ID, souls, souls == maxSouls, GameManager.Instance.ShieldOn, (int)time, soulCurrency, epm);
+					GameManager.Instance.FireVictoryEvent (GameManager.Instance.CurrentLevel.ID, souls, souls == maxSouls, shieldActive, (int)time, soulCurrency, epm);
 				}
 
 				GameUIController.instance.ShowVictoryScreen(souls, soulCurrency);
@@ -1184,7 +1191,7 @@ public class PlayerController : MonoBehaviour {
 			int soulCurrency = GameManager.Instance.GetSoulsCurrencyValue (souls);
 			float epm = Mathf.Round (soulCurrency / time);
 
-			GameManager.Instance.FireDeathEvent (GameManager.Instance.CurrentLevel.ID, GameManager.Instance.ShieldOn, transform.position, killerName, GameManager.Instance.GetLives (), epm);
+			GameManager.Instance.FireDeathEvent (GameManager.Instance.CurrentLevel.ID, shieldActive, transform.position, killerName, GameManager.Instance.GetLives (), epm);
 		}
 		GameManager.Instance.ConvertSoulsToCurrency (souls);
 		GameUIController.instance.ShowDeathScreen();

@@ -98,8 +98,12 @@ public class LevelObjectTests : GameTest
 		dw.splashAudioObject.transform.SetParent(prefabs.transform);
 		dw.splashParticles = new GameObject("Splash", typeof(ParticleSystem));
 		dw.splashParticles.transform.SetParent(prefabs.transform);
+		DynamicWater narrow = Object.Instantiate(water).GetComponent<DynamicWater>();
+		narrow.width = 1; narrow.waterResolution = 4; // 4 edges: 10 vertices, less than one UV cycle
+		narrow.gameObject.SetActive(true);
 		water.SetActive(true);
 		Steps(1);
+		Assert.Equal(10, narrow.GetComponentInChildren<MeshFilter>().mesh.vertices.Length);
 		LineRenderer surface = water.GetComponent<LineRenderer>();
 		Assert.Equal(51, surface.positionCount);
 		Assert.All(surface.positions, v => Assert.Equal(0f, v.y, 4));
@@ -137,25 +141,27 @@ public class LevelObjectTests : GameTest
 		Assert.Equal(0.93f - splash * 0.07f, particles.startLifetime, 4);
 		Assert.NotEqual(particles.startSpeed, dw.splashParticles.GetComponent<ParticleSystem>().startSpeed);
 		Assert.True(surface.GetPosition(26).y < -0.01f);
+		Assert.True(surface.GetPosition(35).y < -1e-5f); // eight spreading passes an update carry the wave on
 		Steps(10);
 		Assert.True(Mathf.Abs(surface.GetPosition(16).y) > 1e-4f);
 		Steps(60);
 		Assert.Empty(poolObj.GetComponentsInChildren<ParticleSystem>());
 	}
 
-	[Fact]
-	public void UVScrollingSwingsTheTextureOffsetTowardsMaxThenTowardsMin()
+	[Theory, InlineData(0f), InlineData(0.5f)]
+	public void UVScrollingSwingsTheTextureOffsetTowardsMaxThenTowardsMin(float start)
 	{
 		GameObject g = Make("Surface", null, typeof(MeshRenderer));
-		g.GetComponent<MeshRenderer>().sharedMaterial = new Material { mainTextureOffset = new Vector2(0.5f, 0) };
+		g.GetComponent<MeshRenderer>().sharedMaterial = new Material { mainTextureOffset = new Vector2(start, 0) };
 		UVScrollingTest uv = Add<UVScrollingTest>(g);
 		uv.max = 0.2f;
 		uv.min = -0.2f;
+		uv.speed = 12f;
 		g.SetActive(true);
 		Material m = g.GetComponent<Renderer>().material;
 		Frames(40);
-		Assert.Equal(0.7f, m.mainTextureOffset.x, 3);
-		Assert.True(Until(() => m.mainTextureOffset.x < 0.31f, 300));
+		Assert.Equal(start + 0.2f, m.mainTextureOffset.x, 3);
+		Assert.True(Until(() => m.mainTextureOffset.x < start - 0.19f, 300));
 	}
 
 	[Fact]
@@ -182,9 +188,11 @@ public class LevelObjectTests : GameTest
 		Assert.Equal(0f, push(new Vector3(0, -3)));
 		push(new Vector3(-3, 3));
 		Assert.False(body.isKinematic);
+		body.velocity = new Vector2(0, -5); // falling as it takes the pole
 		push(new Vector3(3, 3));
 		Assert.True(body.isKinematic);
 		Assert.Equal(new Vector2(3, 3), body.position);
+		Assert.Equal(Vector2.zero, body.velocity);
 		Assert.Equal(0f, push(new Vector3(0, -3)));
 		push(new Vector3(-3, 3));
 		Assert.False(body.isKinematic);
