@@ -569,10 +569,9 @@ public class HandBoss2 : Enemy
 
         laserAudio.clip = shootSound;
         // The approach moves FistSpeed units per second of scaled time.
-        float step = FistSpeed;
         while (transform.position != (Vector3)UltimatePosition[phase])
         {
-            transform.position = Vector3.MoveTowards(transform.position, UltimatePosition[phase], step * Time.deltaTime * Time.timeScale);
+            transform.position = Vector3.MoveTowards(transform.position, UltimatePosition[phase], FistSpeed * Time.deltaTime * Time.timeScale);
             yield return null;
         }
 
