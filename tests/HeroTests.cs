@@ -1,4 +1,4 @@
-// Job 13: the hero (PlayerController) in a stand-in level built by HeroScene.
+// The hero (PlayerController) in a stand-in level built by HeroScene.
 using System.Linq;
 using UnityEngine;
 using Xunit;

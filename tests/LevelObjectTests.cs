@@ -1,4 +1,4 @@
-// Job 14: level objects (the chain links' FireEffectBehaviour, DashAfterImage and Collectible_Soul are in HeroTests).
+// Level objects (the chain links' FireEffectBehaviour, DashAfterImage and Collectible_Soul are in HeroTests).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

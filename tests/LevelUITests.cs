@@ -1,4 +1,4 @@
-// Job 9: the level's HUD, pause, victory and death screens, level end buttons, title and music.
+// The level's HUD, pause, victory and death screens, level end buttons, title and music.
 using System;
 using ChartboostSDK;
 using UnityEngine;

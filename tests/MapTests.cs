@@ -1,4 +1,4 @@
-// Job 8: map nodes and the level panel, the start button and loading screen, drag, pinch and zoom.
+// Map nodes and the level panel, the start button and loading screen, drag, pinch and zoom.
 using Lean;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,4 +1,4 @@
-// Job 7 (main menu), and UITest: the wiring shared by the menu, map and level UI tests.
+// The main menu, and UITest: the wiring shared by the menu, map and level UI tests.
 using System;
 using System.Reflection;
 using UnityEngine;

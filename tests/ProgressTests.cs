@@ -1,4 +1,4 @@
-// Jobs 1, 2, 3 and 6 of JOBS.md: progress kept, lives, level progress, settings and flags.
+// Progress kept, lives, level progress, settings and flags.
 using System;
 using System.IO;
 using SimpleJSON;

@@ -1,4 +1,4 @@
-// Jobs 4 and 5 of JOBS.md: the shop with gems; gems for money and videos, interstitials and analytics.
+// The shop with gems; gems for money and videos, interstitials and analytics.
 using System.Linq;
 using ChartboostSDK;
 using UnityEngine;
