@@ -4,14 +4,14 @@ using System.Collections.Generic;
 
 public class BloodShard : MonoBehaviour {
   
-    private CameraController cam; 
+    private CameraController camConMain; 
     public GameObject EndParticles;
     public GameObject Explosion;
     public GameObject HandBoss;
     public GameObject Glow;
-    private CameraController Bc;
+    private CameraController camConBG;
     private PlayerController playerController;
-    private HandBoss2 bc;
+    private HandBoss2 bossController;
   
     private List<Animator> shards = new List<Animator>();
     private bool destroyCinema = false;
@@ -35,10 +35,10 @@ public class BloodShard : MonoBehaviour {
     }
 
     void Start() {
-        Bc = GameObject.Find("BackgroundCamera").GetComponent<CameraController>();
-        cam = GameObject.Find("MainCamera").GetComponent<CameraController>();
+        camConBG = GameObject.Find("BackgroundCamera").GetComponent<CameraController>();
+        camConMain = GameObject.Find("MainCamera").GetComponent<CameraController>();
         playerController = GameObject.Find("player").GetComponent<PlayerController>();
-        bc = GameObject.Find("HandBoss").GetComponent<HandBoss2>();
+        bossController = GameObject.Find("HandBoss").GetComponent<HandBoss2>();
         audio = gameObject.GetComponent<AudioSource>();
         audio.Play();
         // Grab all the animators on the bloodshards that will break on intro to boss fight.
@@ -71,10 +71,10 @@ public class BloodShard : MonoBehaviour {
        GameUIController.instance.FadeOutIn();
        HandBoss.transform.position = Explosion.transform.position;
        StartCoroutine("StopCinemaAndWait", 1f);
-        cam.SetTarget(playerController.transform);
-        Bc.SetTarget(playerController.transform);
+        camConMain.SetTarget(playerController.transform);
+        camConBG.SetTarget(playerController.transform);
         // Restores the horizontal camera offset that was zeroed when the shard was hit.
-        cam.offsetX = 2;
+        camConMain.offsetX = 2;
        EndParticles.gameObject.SetActive (false);
        Glow.SetActive(false);
    }
@@ -85,7 +85,7 @@ public class BloodShard : MonoBehaviour {
      HandBoss.SetActive(true);
      // Negative x scale faces the boss the other way at full size.
      HandBoss.transform.localScale = new Vector3(-1, 1, 1);
-     bc.Reset();
+     bossController.Reset();
      yield return null;
   }
 
@@ -122,9 +122,9 @@ public class BloodShard : MonoBehaviour {
       }while (temp < 1);
      skipText.SetActive(false);
      destroyCinema = false;
-     cam.SetTarget(playerController.transform);
-     cam.offsetX = 2;
-     Bc.SetTarget(playerController.transform);
+     camConMain.SetTarget(playerController.transform);
+     camConMain.offsetX = 2;
+     camConBG.SetTarget(playerController.transform);
      HandBoss.SetActive(false);
      StartCoroutine("StopCinemaAndWait", 1f);
       yield return new WaitForSeconds (1);
@@ -152,12 +152,12 @@ public class BloodShard : MonoBehaviour {
             transform.GetComponent<Collider2D>().enabled = false;
             
             // Each shard hit takes 100 from the boss health and refreshes its bar.
-            bc.Health -= 100;
-            bc.SetBossHealthToUI();
+            bossController.Health -= 100;
+            bossController.SetBossHealthToUI();
 
-            cam.SetTarget(transform);
-            cam.offsetX = 0;
-            Bc.SetTarget(transform);
+            camConMain.SetTarget(transform);
+            camConMain.offsetX = 0;
+            camConBG.SetTarget(transform);
             playerController.ToggleStop();
             StartDestroy();
             audio.PlayOneShot(explosion1);

@@ -14,7 +14,7 @@ public class CinemaController : MonoBehaviour
     GameObject handBoss, player, camera;
     HandBoss2 bossController;
     PlayerController playerController;
-    CameraController cc, Bc;
+    CameraController camConMain, camConBG;
     #endregion
 
     /// <summary>
@@ -61,14 +61,14 @@ public class CinemaController : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        Bc = GameObject.Find("BackgroundCamera").GetComponent<CameraController>();
+        camConBG = GameObject.Find("BackgroundCamera").GetComponent<CameraController>();
         player = GameObject.Find("player");
         handBoss = GameObject.Find("HandBoss");
         camera = GameObject.Find("MainCamera");
         handBlood = GameObject.Find("handBlood").GetComponent<ParticleSystem>();
         fistBlood = GameObject.Find("fistBlood").GetComponent<ParticleSystem>();
 
-        cc = camera.GetComponent<CameraController>();
+        camConMain = camera.GetComponent<CameraController>();
         playerController = player.GetComponent<PlayerController>();
         bossController = handBoss.GetComponent<HandBoss2>();
         ArmBreaker = bossController.IceBullet;
@@ -118,7 +118,7 @@ public class CinemaController : MonoBehaviour
         {
             StartCoroutine("Collapse", 5.0f);
         }
-        cc.shakeMagnitude = 0;
+        camConMain.shakeMagnitude = 0;
         Arm.SetActive(false);
         handBoss.transform.position = new Vector3(48.1f, 10.1f, 0);
         fistBlood.Stop();
@@ -133,9 +133,9 @@ public class CinemaController : MonoBehaviour
         if (GameManager.Instance.PlayHandIntro)
         {
             GameManager.Instance.PlayHandIntro = false;
-            cc.SetTarget(player.transform);
-            cc.offsetX = 2;
-            Bc.SetTarget(player.transform);
+            camConMain.SetTarget(player.transform);
+            camConMain.offsetX = 2;
+            camConBG.SetTarget(player.transform);
             bossController.Shield.SetActive(true);
             StartCoroutine("ZoomOutZoomIn", true);
             bossController.BossHUD.SetActive(true);
@@ -176,18 +176,18 @@ public class CinemaController : MonoBehaviour
     IEnumerator LookAtCrystal(GameObject obj)
     {
         Transform temp = obj.transform;
-        cc.SetTarget(temp);
-        cc.offsetX = 0;
-        Bc.SetTarget(temp);
+        camConMain.SetTarget(temp);
+        camConMain.offsetX = 0;
+        camConBG.SetTarget(temp);
         // ToggleStop is called in pairs; the second call after 2.5 s gives control back.
         playerController.ToggleStop();
         yield return new WaitForSeconds(2.5f);
         // The shard can only be destroyed after the camera has shown it.
         obj.GetComponent<BloodShard>().CanBeDestroyed = true;
 
-        cc.SetTarget(player.transform);
-        cc.offsetX = 2;
-        Bc.SetTarget(player.transform);
+        camConMain.SetTarget(player.transform);
+        camConMain.offsetX = 2;
+        camConBG.SetTarget(player.transform);
         playerController.ToggleStop();
         yield return null;
     }
@@ -195,15 +195,15 @@ public class CinemaController : MonoBehaviour
     IEnumerator LookAtDoor(Transform obj)
     {
         Transform temp = obj;
-        cc.SetTarget(temp);
-        Bc.SetTarget(temp);
+        camConMain.SetTarget(temp);
+        camConBG.SetTarget(temp);
         playerController.ToggleStop();
         // Gravity is removed while the player is frozen and restored to 1 afterwards.
         player.GetComponent<Rigidbody2D>().gravityScale = 0;
         bossController.Wait = true;
         yield return new WaitForSeconds(1.5f);
-        cc.SetTarget(player.transform);
-        Bc.SetTarget(player.transform);
+        camConMain.SetTarget(player.transform);
+        camConBG.SetTarget(player.transform);
         playerController.ToggleStop();
         player.GetComponent<Rigidbody2D>().gravityScale = 1;
         bossController.Wait = false;
@@ -289,9 +289,9 @@ public class CinemaController : MonoBehaviour
     
     IEnumerator ShakeCamera(bool useWait)
     {
-        cc.shakeMagnitude = 1;
+        camConMain.shakeMagnitude = 1;
         yield return new WaitForSeconds(1);
-        cc.shakeMagnitude = 0;
+        camConMain.shakeMagnitude = 0;
         if (useWait)
         {
             yield return new WaitForSeconds(1);
@@ -415,7 +415,7 @@ public class CinemaController : MonoBehaviour
         }
 
         yield return new WaitForSeconds(1);
-        cc.shakeMagnitude = 1;
+        camConMain.shakeMagnitude = 1;
         armBreak.audio.Play();
         yield return new WaitForSeconds(2);
         // Spawns the boss's IceBullet as the falling rock; the camera follows it until BreakArm is
@@ -423,8 +423,8 @@ public class CinemaController : MonoBehaviour
         GameObject rock = (GameObject)Instantiate(ArmBreaker, ArmBreakerPosition.position, Quaternion.identity);
         rock.transform.localScale = new Vector3(2, 2, 1);
         rock.GetComponent<Rigidbody2D>().gravityScale = .8f;
-        cc.offsetX = -3;
-        cc.SetTarget(rock.transform);
+        camConMain.offsetX = -3;
+        camConMain.SetTarget(rock.transform);
 
         while (!breakArm)
         {
@@ -436,8 +436,8 @@ public class CinemaController : MonoBehaviour
         bossController.audio.PlayOneShot(bossController.armBreakSound);
         bossController.audio.PlayOneShot(bossController.crowlSound2);
 
-        cc.offsetX = 2;
-        cc.SetTarget(player.transform);
+        camConMain.offsetX = 2;
+        camConMain.SetTarget(player.transform);
         handBoss.transform.eulerAngles = new Vector3(handBoss.transform.eulerAngles.x, handBoss.transform.eulerAngles.y, 70);
         Arm.transform.localPosition = new Vector3(0.9f, -3.69f, 0);
         Arm.transform.localEulerAngles = new Vector3(Arm.transform.eulerAngles.x, Arm.transform.eulerAngles.y, 24.79f);
@@ -454,7 +454,7 @@ public class CinemaController : MonoBehaviour
         temp = 0;
         float step = 1.0f * Time.deltaTime;
         StartCoroutine("Collapse", 1.0f);
-        cc.shakeMagnitude = 0;
+        camConMain.shakeMagnitude = 0;
         fistBlood.Play();
         yield return new WaitForSeconds(2);
         bossController.Shield.SetActive(true);
@@ -485,8 +485,8 @@ public class CinemaController : MonoBehaviour
         GameManager.Instance.PlayHandIntro = false;
         cinemaPlaying = false;
         skipText.SetActive(false);
-        cc.SetTarget(player.transform);
-        cc.offsetX = 2;
+        camConMain.SetTarget(player.transform);
+        camConMain.offsetX = 2;
         StartCoroutine("ZoomOutZoomIn", true);
         bossController.SetBossHealthToUI();
         playerController.ToggleStop();

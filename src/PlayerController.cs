@@ -79,8 +79,8 @@ public class PlayerController : MonoBehaviour {
 	private CircleCollider2D circleCollider;
 	private BoxCollider2D boxCollider;
 
-	private CameraController camCon1;
-	private CameraController camCon2;
+	private CameraController camConMain;
+	private CameraController camConBG;
 
 
 	private Collider2D delayedChainTarget;
@@ -146,8 +146,8 @@ public class PlayerController : MonoBehaviour {
 
 		hasFrostBalls = GameManager.Instance.PlayerHasFrostBalls;
 
-		camCon1 = GameObject.Find ("MainCamera").GetComponent<CameraController> ();
-		camCon2 = GameObject.Find ("BackgroundCamera").GetComponent<CameraController> ();
+		camConMain = GameObject.Find ("MainCamera").GetComponent<CameraController> ();
+		camConBG = GameObject.Find ("BackgroundCamera").GetComponent<CameraController> ();
 		// The soul total is counted once at start from objects tagged "Soul".
 		maxSouls = GameObject.FindGameObjectsWithTag ("Soul").Length;
 		hasFireBalls = GameManager.Instance.PlayerHasFireBalls;
@@ -323,12 +323,12 @@ public class PlayerController : MonoBehaviour {
 
 		// GetBounds index 0 is compared as the left limit and index 2 as the right. Passing either
 		// one starts a 10-unit cinematic dash back inside, once: not again while its stop is pending.
-		if (camCon2.limitCamera && !IsInvoking ("ToggleStop")) {
+		if (camConBG.limitCamera && !IsInvoking ("ToggleStop")) {
 
-			if (transform.position.x <= camCon2.GetBounds () [0]) {
+			if (transform.position.x <= camConBG.GetBounds () [0]) {
 				StartCinematicDash (true, 10f);
 				Invoke ("ToggleStop", 1f);
-			} else if (transform.position.x >= camCon2.GetBounds () [2]) {
+			} else if (transform.position.x >= camConBG.GetBounds () [2]) {
 				StartCinematicDash (false, 10f);
 				Invoke ("ToggleStop", 1f);
 			}
@@ -951,8 +951,8 @@ public class PlayerController : MonoBehaviour {
 		Vector3 theScale = transform.localScale;
 		theScale.x *= -1;
 		transform.localScale = theScale;
-		camCon1.SetFacingRight (facingRight);
-		camCon2.SetFacingRight (facingRight);
+		camConMain.SetFacingRight (facingRight);
+		camConBG.SetFacingRight (facingRight);
 	}
 
 	void OnCollisionEnter2D(Collision2D obj){

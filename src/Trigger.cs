@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class Trigger : MonoBehaviour {
     private GameObject HandBoss;
-    private HandBoss2 bc;
+    private HandBoss2 bossController;
     private bool hit;
 
 	// Use this for initialization
@@ -14,7 +14,7 @@ public class Trigger : MonoBehaviour {
     {
         hit = false;
         HandBoss = GameObject.Find("HandBoss");
-        bc = HandBoss.GetComponent<HandBoss2>();
+        bossController = HandBoss.GetComponent<HandBoss2>();
 	}
 	
     void OnTriggerEnter2D(Collider2D obj)
@@ -22,7 +22,7 @@ public class Trigger : MonoBehaviour {
         if (obj.gameObject.name.Contains("player") && !hit)
         {
             // The Phase setter also deactivates the boss and damages its shield.
-            bc.Phase ++;
+            bossController.Phase ++;
             hit = true;
         }
     }

@@ -13,7 +13,7 @@ public class ZonePreview : MonoBehaviour {
 	public float zoomOffsetBG;
 	public float maxSpeed;
 
-	private CameraController camCon1, camCon2;
+	private CameraController camConMain, camConBG;
 	private PlayerController pc;
 	private List<Vector3> flightPoints;
 	private GameObject player;
@@ -31,12 +31,12 @@ public class ZonePreview : MonoBehaviour {
 		if (cam) {
 			mainCamera = cam.GetComponent<Camera> ();
 			defaultCamSize = mainCamera.orthographicSize;
-			camCon1 = cam.GetComponent<CameraController> ();
-			camCon1.SetTarget (transform);
-			defaultOffsetX = camCon1.offsetX;
-			camCon1.offsetX = 0.0f;
-			defaultOffsetY = camCon1.offsetY;
-			camCon1.offsetY = 0.0f;
+			camConMain = cam.GetComponent<CameraController> ();
+			camConMain.SetTarget (transform);
+			defaultOffsetX = camConMain.offsetX;
+			camConMain.offsetX = 0.0f;
+			defaultOffsetY = camConMain.offsetY;
+			camConMain.offsetY = 0.0f;
 		}
 
 		cam = GameObject.Find ("BackgroundCamera");
@@ -44,8 +44,8 @@ public class ZonePreview : MonoBehaviour {
 		if (cam) {
 			backgroundCamera = cam.GetComponent<Camera> ();
 			defaultFOV = backgroundCamera.fieldOfView;
-			camCon2 = GameObject.Find ("BackgroundCamera").GetComponent<CameraController> ();
-			camCon2.SetTarget (transform);
+			camConBG = GameObject.Find ("BackgroundCamera").GetComponent<CameraController> ();
+			camConBG.SetTarget (transform);
 		}
 
 		GameObject playerObj = GameObject.Find ("player");
@@ -90,10 +90,10 @@ public class ZonePreview : MonoBehaviour {
 
 	void CancelPreview()
 	{
-		camCon2.SetTarget (player.transform);
-		camCon1.SetTarget (player.transform);
-		camCon1.offsetX = defaultOffsetX;
-		camCon1.offsetY = defaultOffsetY;
+		camConBG.SetTarget (player.transform);
+		camConMain.SetTarget (player.transform);
+		camConMain.offsetX = defaultOffsetX;
+		camConMain.offsetY = defaultOffsetY;
 		StartCoroutine ("ZoomIn");
 	}
 
@@ -137,7 +137,7 @@ public class ZonePreview : MonoBehaviour {
 		while (mainCamera.orthographicSize < zoomDistanceMain) {
 			mainCamera.orthographicSize+=0.5f;
 			backgroundCamera.fieldOfView+=zoomFOVIncreaseBG;
-			camCon2.offsetY = zoomOffsetBG;
+			camConBG.offsetY = zoomOffsetBG;
 			yield return null;
 		}
 
@@ -154,7 +154,7 @@ public class ZonePreview : MonoBehaviour {
 		while (mainCamera.orthographicSize > defaultCamSize) {
 			mainCamera.orthographicSize-=0.5f;
 			backgroundCamera.fieldOfView = defaultFOV;
-			camCon2.offsetY = 0.0f;
+			camConBG.offsetY = 0.0f;
 			yield return null;
 		}
 
