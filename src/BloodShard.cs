@@ -111,15 +111,15 @@ public class BloodShard : MonoBehaviour {
       HandBoss.transform.position = Explosion.transform.position;
       HandBoss.SetActive(true);
       HandBoss.transform.localScale = new Vector3(-0.1f, 0.1f, 0.1f);
-      float temp = 0;
+      float scale = 0;
       Explosion.GetComponent<ParticleSystem>().Play();
       EndParticles.GetComponentInChildren<ParticleSystem>().Stop();
       // Grows the boss from 0.1 to full size over about one second of scaled time, mirrored on x.
       do {
-        temp += Time.deltaTime*Time.timeScale;
-        HandBoss.transform.localScale = new Vector3(-temp, temp, temp);
+        scale += Time.deltaTime*Time.timeScale;
+        HandBoss.transform.localScale = new Vector3(-scale, scale, scale);
         yield return null;
-      }while (temp < 1);
+      }while (scale < 1);
      skipText.SetActive(false);
      destroyCinema = false;
      camConMain.SetTarget(playerController.transform);

@@ -359,9 +359,9 @@ public class BolemGossSkull : MonoBehaviour
 	// Removes all other enemies before ending cinematic
 	void KillRemainingEnemies()
 	{
-		GameObject[] bolemSkulls = GameObject.FindGameObjectsWithTag ("BolemGossPoleEnemy");
-		foreach (GameObject bolem in bolemSkulls) {
-			bolem.GetComponent<PoleEnemy> ().Die ();
+		GameObject[] poleEnemies = GameObject.FindGameObjectsWithTag ("BolemGossPoleEnemy");
+		foreach (GameObject poleEnemy in poleEnemies) {
+			poleEnemy.GetComponent<PoleEnemy> ().Die ();
 		}
 	}
 	// Boss is alive again behaviour

@@ -441,17 +441,17 @@ public class CinemaController : MonoBehaviour
         handBoss.transform.eulerAngles = new Vector3(handBoss.transform.eulerAngles.x, handBoss.transform.eulerAngles.y, 70);
         Arm.transform.localPosition = new Vector3(0.9f, -3.69f, 0);
         Arm.transform.localEulerAngles = new Vector3(Arm.transform.eulerAngles.x, Arm.transform.eulerAngles.y, 24.79f);
-        float temp = 0;
-        while (temp < 1)
+        float elapsed = 0;
+        while (elapsed < 1)
         {
             Arm.transform.localPosition = new Vector3(Arm.transform.localPosition.x + 5 * Time.deltaTime * Time.timeScale, Arm.transform.localPosition.y - 10 * Time.deltaTime * Time.timeScale, Arm.transform.localPosition.z);
-            temp += Time.deltaTime;
+            elapsed += Time.deltaTime;
             yield return null;
 
         }
 
         Arm.SetActive(false);
-        temp = 0;
+        elapsed = 0;
         float step = 1.0f * Time.deltaTime;
         StartCoroutine("Collapse", 1.0f);
         camConMain.shakeMagnitude = 0;

@@ -72,10 +72,10 @@ public class ConditionalDrag : MonoBehaviour
     public void UpdateConstraints()
     {
 
-        float heightDiff = rt.rect.height;
-        float widthDiff = rt.rect.width;
-        float calcWidth = (widthDiff * widthFactor + xConstraintModifier)*(map.pinchScale.currentScale/2.2f);
-        float calcHeight = (heightDiff * heightFactor + yConstraintModifier) *(map.pinchScale.currentScale/2.2f);
+        float height = rt.rect.height;
+        float width = rt.rect.width;
+        float calcWidth = (width * widthFactor + xConstraintModifier)*(map.pinchScale.currentScale/2.2f);
+        float calcHeight = (height * heightFactor + yConstraintModifier) *(map.pinchScale.currentScale/2.2f);
 
         min = new Vector2(-calcWidth, -calcHeight);
         max = new Vector2(calcWidth, calcHeight);

@@ -13,8 +13,8 @@ public class CryptString
 		des.Key = md5.ComputeHash(Encoding.UTF8.GetBytes(secret));
 		// ECB mode uses no IV, so equal plaintext with the same secret gives equal output.
 		des.Mode = CipherMode.ECB;
-		ICryptoTransform encryptedResult = des.CreateEncryptor();
-		byte[] data = encryptedResult.TransformFinalBlock(bytes, 0, bytes.Length);
+		ICryptoTransform encryptor = des.CreateEncryptor();
+		byte[] data = encryptor.TransformFinalBlock(bytes, 0, bytes.Length);
 		
 		string temp = System.Convert.ToBase64String(data, 0, data.Length);
 		// The ciphertext is stored as Base64 under the given key and nothing is returned.
@@ -32,8 +32,8 @@ public class CryptString
 		des.Key = aik;
 		des.Mode = CipherMode.ECB;
 		
-		ICryptoTransform decryptedResult = des.CreateDecryptor();
-		byte[] data = decryptedResult.TransformFinalBlock(bytes, 0, bytes.Length);
+		ICryptoTransform decryptor = des.CreateDecryptor();
+		byte[] data = decryptor.TransformFinalBlock(bytes, 0, bytes.Length);
 		return Encoding.UTF8.GetString(data);
 	}
 }

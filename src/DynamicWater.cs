@@ -118,8 +118,8 @@ public class DynamicWater : MonoBehaviour {
 	//References
 	private int 			nodeCount;
 	private int				edgeCount;
-	private float			tempBot;
-	private GameObject 		tempSplash;
+	private float			absoluteBottom;
+	private GameObject 		splashObject;
 
 
 	/// <summary>
@@ -131,8 +131,8 @@ public class DynamicWater : MonoBehaviour {
 		// The left and bottom fields are offsets from the object position and are applied only
 		// once, at start.
 		float _left = this.transform.position.x + left;
-		tempBot = this.transform.position.y + bottom;
-		SpawnWater(_left, width, tempBot + baseHeight, tempBot);
+		absoluteBottom = this.transform.position.y + bottom;
+		SpawnWater(_left, width, absoluteBottom + baseHeight, absoluteBottom);
 
 		/// Every "repeatRate" seconds, update the water's shape.
 		InvokeRepeating("UpdateWater", 0f, repeatRate);
@@ -474,9 +474,9 @@ public class DynamicWater : MonoBehaviour {
 		//Update positions
 		for(int i = 0; i < xPositions.Length;i++)
 		{
-			// This is a damped spring pulling the node back to the rest height tempBot +
+			// This is a damped spring pulling the node back to the rest height absoluteBottom +
 			// baseHeight.
-			float displaceAmt = spring * (yPositions[i] - (tempBot + baseHeight)) + velocities[i] * damping;
+			float displaceAmt = spring * (yPositions[i] - (absoluteBottom + baseHeight)) + velocities[i] * damping;
 			accelerations[i] = -displaceAmt;
 			yPositions[i] += velocities[i];
 			velocities[i] += accelerations[i];
@@ -527,7 +527,7 @@ public class DynamicWater : MonoBehaviour {
 	void UpdateMesh()
 	{
 		// This rebuilds the array with the same layout as SpawnWater, keeping the bottom vertices
-		// at tempBot.
+		// at absoluteBottom.
 		Vector3[] vertices = new Vector3[nodeCount*2];
 		bool standingVertice = true;
 		
@@ -536,7 +536,7 @@ public class DynamicWater : MonoBehaviour {
 			if(standingVertice)
 			{
 				vertices[i] = new Vector3(xPositions[i],yPositions[i],z);
-				vertices[i+1] = new Vector3(xPositions[i],tempBot,z);
+				vertices[i+1] = new Vector3(xPositions[i],absoluteBottom,z);
 				standingVertice = false;
 			}
 			else
@@ -572,8 +572,8 @@ public class DynamicWater : MonoBehaviour {
 			velocities[index] = velocity;
 			float life = (0.93f + Mathf.Abs(velocity)*0.07f);
 
-			tempSplash = ObjectPool<Transform>.instance.Get(splashParticles.transform).gameObject;
-			ParticleSystem particleObject = tempSplash.GetComponent<ParticleSystem>();
+			splashObject = ObjectPool<Transform>.instance.Get(splashParticles.transform).gameObject;
+			ParticleSystem particleObject = splashObject.GetComponent<ParticleSystem>();
 			
 			/// Tweak water splash effects.
 			particleObject.startSpeed = 8f + 2f * Mathf.Pow(Mathf.Abs(velocity), 0.5f);
@@ -584,10 +584,10 @@ public class DynamicWater : MonoBehaviour {
 			
 			///Display the splash particles at the corresponding point in the water.
 			Vector3 position = new Vector3(xPositions[index], yPositions[index]-0.35f, -5);
-			tempSplash.transform.position = position;
-			tempSplash.transform.rotation = Quaternion.identity;
+			splashObject.transform.position = position;
+			splashObject.transform.rotation = Quaternion.identity;
 
-			StartCoroutine(RemoveSplash(tempSplash.transform, life+0.3f));
+			StartCoroutine(RemoveSplash(splashObject.transform, life+0.3f));
 		}
 	}
 

@@ -272,15 +272,15 @@ public class FrogMiniBoss : MonoBehaviour {
 		RaycastHit2D rayHit = Physics2D.Raycast(transform.position, -Vector2.right, Mathf.Infinity, whatIsGround | whatIsSlippery);
 		
 		// 50 shots half a second apart, about 25 seconds of firing.
-		float num = 50;
-		while (num > 0) {
+		float shotsLeft = 50;
+		while (shotsLeft > 0) {
 			var newBullet 	 = ObjectPool<Transform>.instance.Get(bullet.transform).gameObject.GetComponent<FrogMiniBossBullet>();
 			newBullet.transform.position = new Vector3(transform.position.x - 0.75f, transform.position.y - 0.5f, 0);
 			newBullet.GetGoing(new Vector3(transform.position.x + bulletX, transform.position.y, 0), rayHit.point);
 			
 			audio.PlayOneShot(shootClips[Random.Range(0, shootClips.Length)]);
 			yield return new WaitForSeconds(0.5f);
-			num--;
+			shotsLeft--;
 		}
 		rigidbody.gravityScale = 0;
 		anim.SetBool("Attacking", false);

@@ -404,7 +404,7 @@ public class GameManager
 		elapsedSpan = new TimeSpan(diff);
 
 		double min = elapsedSpan.TotalMinutes;
-		int livesArdded = 0;
+		int livesAdded = 0;
 
 		// One life is counted for each whole limitToGetLives minutes elapsed, capped at 5 per
 		// call. Example: with a limit of 30, 95 minutes gives 3 lives. With a limit of 0 or less,
@@ -413,9 +413,9 @@ public class GameManager
 			min -= getLivesTimeLimit;
 
 			if(min >= 0){
-				++livesArdded;
+				++livesAdded;
 
-				if(livesArdded >= 5){
+				if(livesAdded >= 5){
 					doneCompute = false;
 				}
 			} else {
@@ -428,8 +428,8 @@ public class GameManager
 		// The date is reset only when lives are added, so partial time keeps building up until
 		// then. AddLives then restarts the clock, so the 5 leftover minutes from the example above
 		// are dropped.
-		if (livesArdded > 0) {
-			AddLives(livesArdded);
+		if (livesAdded > 0) {
+			AddLives(livesAdded);
 		} 
 
 	}
@@ -942,71 +942,71 @@ public class GameManager
 	public void FireDeathEvent(string sceneId, bool shieldUsed, Vector3 playerPos, string killerName, int livesLeft, float gps){
 		string eventId = "gameOver";
 
-		Dictionary<string, object> params1 = new Dictionary<string, object> ();
+		Dictionary<string, object> parameters = new Dictionary<string, object> ();
 
-		params1.Add ("scene", sceneId);
+		parameters.Add ("scene", sceneId);
 		// The Vector3 is passed as an object. How it is serialized is left to Unity Analytics.
-		params1.Add ("position", playerPos);
-		params1.Add ("killer", killerName);
-		params1.Add ("shieldUsed", shieldUsed);
-		params1.Add ("livesLeft", livesLeft);
-		params1.Add ("gemsPerSecond", gps);
+		parameters.Add ("position", playerPos);
+		parameters.Add ("killer", killerName);
+		parameters.Add ("shieldUsed", shieldUsed);
+		parameters.Add ("livesLeft", livesLeft);
+		parameters.Add ("gemsPerSecond", gps);
 
-		UnityEngine.Analytics.Analytics.CustomEvent (eventId, params1);//send event 
+		UnityEngine.Analytics.Analytics.CustomEvent (eventId, parameters);//send event 
 	}
 
 	public void FirePurchaseEvent(string itemId, int livesLeft, int shieldsLeft, int currency){
 		string eventId = "itemPurchase";
 
-		Dictionary<string, object> params1 = new Dictionary<string, object> ();
+		Dictionary<string, object> parameters = new Dictionary<string, object> ();
 
-		params1.Add ("item", itemId);
-		params1.Add ("livesLeft", livesLeft);
-		params1.Add ("shieldsLeft", shieldsLeft);
-		params1.Add ("currencyLeft", currency);
+		parameters.Add ("item", itemId);
+		parameters.Add ("livesLeft", livesLeft);
+		parameters.Add ("shieldsLeft", shieldsLeft);
+		parameters.Add ("currencyLeft", currency);
 
-		UnityEngine.Analytics.Analytics.CustomEvent (eventId, params1);//send event 
+		UnityEngine.Analytics.Analytics.CustomEvent (eventId, parameters);//send event 
 	}
 
 	public void FireVictoryEvent(string sceneId, int soulsCollected, bool allSouls,
 	                             bool shieldUsed, int timeSpent, int currencyGained, float gps){
 		string eventId = "levelCleared";
 
-		Dictionary<string, object> params1 = new Dictionary<string, object> ();
+		Dictionary<string, object> parameters = new Dictionary<string, object> ();
 
-		params1.Add ("scene", sceneId);
-		params1.Add ("soulsCollected", soulsCollected);
-		params1.Add ("allSouls", allSouls);
-		params1.Add ("shieldUsed", shieldUsed);
-		params1.Add ("timeSpent", timeSpent);
-		params1.Add ("currencyGained", currencyGained);
-		params1.Add ("gemsPerSecond", gps);
+		parameters.Add ("scene", sceneId);
+		parameters.Add ("soulsCollected", soulsCollected);
+		parameters.Add ("allSouls", allSouls);
+		parameters.Add ("shieldUsed", shieldUsed);
+		parameters.Add ("timeSpent", timeSpent);
+		parameters.Add ("currencyGained", currencyGained);
+		parameters.Add ("gemsPerSecond", gps);
 
-		UnityEngine.Analytics.Analytics.CustomEvent (eventId, params1);//send event 
+		UnityEngine.Analytics.Analytics.CustomEvent (eventId, parameters);//send event 
 	}
 
 	public void FireShopOpenEvent(int livesLeft, int shieldsLeft, int currency){
 		string eventId = "shopOpened";
 		
-		Dictionary<string, object> params1 = new Dictionary<string, object> ();
+		Dictionary<string, object> parameters = new Dictionary<string, object> ();
 		
-		params1.Add ("livesLeft", livesLeft);
-		params1.Add ("shieldsLeft", shieldsLeft);
-		params1.Add ("currency", currency);
+		parameters.Add ("livesLeft", livesLeft);
+		parameters.Add ("shieldsLeft", shieldsLeft);
+		parameters.Add ("currency", currency);
 		
-		UnityEngine.Analytics.Analytics.CustomEvent (eventId, params1);//send event
+		UnityEngine.Analytics.Analytics.CustomEvent (eventId, parameters);//send event
 	}
 
 	public void FireVideoAdEvent(int livesLeft, int shieldsLeft, int currency){
 		string eventId = "videoAd";
 		
-		Dictionary<string, object> params1 = new Dictionary<string, object> ();
+		Dictionary<string, object> parameters = new Dictionary<string, object> ();
 
-		params1.Add ("livesLeft", livesLeft);
-		params1.Add ("shieldsLeft", shieldsLeft);
-		params1.Add ("currency", currency);
+		parameters.Add ("livesLeft", livesLeft);
+		parameters.Add ("shieldsLeft", shieldsLeft);
+		parameters.Add ("currency", currency);
 		
-		UnityEngine.Analytics.Analytics.CustomEvent (eventId, params1);//send event
+		UnityEngine.Analytics.Analytics.CustomEvent (eventId, parameters);//send event
 	}
 
 	public void ResetUserData(){

@@ -3,12 +3,12 @@ using UnityEngine.UI;
 
 public class Gameplay_EndOfLivesPanel_Timer : MonoBehaviour
 {
-    private LifeTimer obj;
+    private LifeTimer lifeTimer;
     private Text text;
     
     void OnEnable()
     {        
-        obj = GameObject.Find("LifeTimer").GetComponent<LifeTimer>();
+        lifeTimer = GameObject.Find("LifeTimer").GetComponent<LifeTimer>();
         text = GetComponent<Text>();        
     }
 
@@ -16,16 +16,16 @@ public class Gameplay_EndOfLivesPanel_Timer : MonoBehaviour
     {
         string seconds;
 
-        if (obj.Seconds < 10)
+        if (lifeTimer.Seconds < 10)
         {
-            seconds = "0" + obj.Seconds;
+            seconds = "0" + lifeTimer.Seconds;
         }
         else
         {
-            seconds =  obj.Seconds.ToString();
+            seconds =  lifeTimer.Seconds.ToString();
         }
 
-        text.text = ": " + obj.Minutes + ":" + seconds;
+        text.text = ": " + lifeTimer.Minutes + ":" + seconds;
   
     }
 }

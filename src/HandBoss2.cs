@@ -549,11 +549,11 @@ public class HandBoss2 : Enemy
 
     IEnumerator ShakeFist(float time)
     {
-        float temp = 0;
-        while (temp < time)
+        float elapsed = 0;
+        while (elapsed < time)
         {
             transform.position = transform.position + Random.insideUnitSphere * 0.02f * Time.timeScale;
-            temp += Time.deltaTime * Time.timeScale;
+            elapsed += Time.deltaTime * Time.timeScale;
             yield return null;
         }
     }

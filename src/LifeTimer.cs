@@ -75,7 +75,7 @@ public class LifeTimer : MonoBehaviour {
 			beginTime = System.DateTime.UtcNow;
 		} else {
 			GameManager.Instance.CheckTimeToAddLives();
-			bool flag = true;
+			bool overLimit = true;
 			System.DateTime afterTime = System.DateTime.UtcNow;
 			float limitTime = timeLimit;
 			long elapsedTicks = afterTime.Ticks - beginTime.Ticks;
@@ -90,12 +90,12 @@ public class LifeTimer : MonoBehaviour {
 				double temp = totalElapsed;
 				if(temp < limitTime){
 					timeCount = Mathf.Abs((float) temp);
-					flag = false;
+					overLimit = false;
 				} else {
 					totalElapsed = temp - limitTime;
 				}
 			}
-			while (flag);
+			while (overLimit);
 		}
 	}
 	

@@ -96,7 +96,7 @@ public class PlayerController : MonoBehaviour {
 	private float defaultSpeed;
 
 	private Vector2 swipeStartPosition;
-	private Vector3 pz;
+	private Vector3 aimPoint;
 	private Vector3 firePosition;
 
 	private LevelEnd levelEndScript;
@@ -425,9 +425,9 @@ public class PlayerController : MonoBehaviour {
 				// units.
 				if (Input.GetButtonUp ("Fire1")) {
 
-					pz = Camera.main.ScreenToWorldPoint (Input.mousePosition);
-					pz.z = 0;
-					objectInWhipRange = Physics2D.OverlapCircle (pz, 0.5f, whatIsPole);
+					aimPoint = Camera.main.ScreenToWorldPoint (Input.mousePosition);
+					aimPoint.z = 0;
+					objectInWhipRange = Physics2D.OverlapCircle (aimPoint, 0.5f, whatIsPole);
 
 					if (slowMotionOn) {
 
@@ -439,10 +439,10 @@ public class PlayerController : MonoBehaviour {
 							// starts it.
 							delayedChainTarget = objectInWhipRange;
 						} else if (hasFireBalls) {
-							MarkTarget (pz);
+							MarkTarget (aimPoint);
 						}
 					} else {
-						objectInWhipRange = Physics2D.OverlapCircle (pz, 1.5f, whatIsPole);
+						objectInWhipRange = Physics2D.OverlapCircle (aimPoint, 1.5f, whatIsPole);
 						if (objectInWhipRange != null && LayerMask.LayerToName (objectInWhipRange.gameObject.layer) == "Poles" && !pulling && !slowMotionOn && Vector2.Distance (transform.position, objectInWhipRange.transform.position) < whipReach) {
 							newPoleTarget.SetActive(false);
 							newPoleTarget.transform.position = objectInWhipRange.gameObject.transform.position;
@@ -603,7 +603,7 @@ public class PlayerController : MonoBehaviour {
 				dashVector.x -= dashDistance;
 			}
 
-			pz = dashVector;
+			aimPoint = dashVector;
 
 			Vector2 direction = (dashVector - transform.position).normalized;
 
@@ -621,9 +621,9 @@ public class PlayerController : MonoBehaviour {
 
 			if (rayHit.collider != null) {
 				if (rayHit.point.x < dashVector.x) {
-					pz = new Vector3 (rayHit.point.x - colliderRadius, rayHit.point.y, 0f);
+					aimPoint = new Vector3 (rayHit.point.x - colliderRadius, rayHit.point.y, 0f);
 				} else {
-					pz = new Vector3 (rayHit.point.x + colliderRadius, rayHit.point.y, 0f);
+					aimPoint = new Vector3 (rayHit.point.x + colliderRadius, rayHit.point.y, 0f);
 				}			
 			}
 
@@ -658,7 +658,7 @@ public class PlayerController : MonoBehaviour {
 	}
 
 	void StartPull(Collider2D hit){
-		pz = hit.gameObject.transform.position;
+		aimPoint = hit.gameObject.transform.position;
 
 		RaycastHit2D rayHit;
 		Vector2 direction = (hit.transform.position - transform.position).normalized;
@@ -685,7 +685,7 @@ public class PlayerController : MonoBehaviour {
 			StartCoroutine ("WhipPull", direction);
 			StartCoroutine ("DrawLineGraphic", false);
 		} else {
-			pz = new Vector3 (rayHit.point.x, rayHit.point.y, 0f);
+			aimPoint = new Vector3 (rayHit.point.x, rayHit.point.y, 0f);
 			StartCoroutine ("DrawLineGraphic", true);
 		}
 	}
@@ -801,14 +801,14 @@ public class PlayerController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Takes its target from pz and its start from firePosition at the moment it starts, so callers
-	/// must set both before StartCoroutine. Each frame it moves 0.25 × timeScale, so at a time
-	/// scale of 0.01 a step is only 0.0025 units. When it arrives within 0.25 units it restores
+	/// Takes its target from aimPoint and its start from firePosition at the moment it starts, so
+	/// callers must set both before StartCoroutine. Each frame it moves 0.25 × timeScale, so at a
+	/// time scale of 0.01 a step is only 0.0025 units. When it arrives within 0.25 units it restores
 	/// gravity and pushes along the dash direction with jumpForce.
 	/// </summary>
 	IEnumerator WhipPull(Vector2 direction){
 
-		Vector3 target = (Vector3)new Vector2 (pz.x, pz.y);
+		Vector3 target = (Vector3)new Vector2 (aimPoint.x, aimPoint.y);
 		pulling = true;
 		transform.position = firePosition;
 
@@ -915,14 +915,14 @@ public class PlayerController : MonoBehaviour {
 	/// 50 units.
 	/// </summary>
 	IEnumerator DrawLineGraphic(bool breakChain){
-		Vector3 endPosition = pz;
+		Vector3 endPosition = aimPoint;
 		Vector3 drawPosition = transform.position;
 		Vector3 lookPos = endPosition - drawPosition;
 		float angle = Mathf.Atan2 (lookPos.y, lookPos.x) * Mathf.Rad2Deg;
 
 		while (Vector2.Distance (drawPosition, endPosition) > 0.1f) {
 				
-			drawPosition = (Vector3)Vector2.MoveTowards (drawPosition, pz, 0.1f);
+			drawPosition = (Vector3)Vector2.MoveTowards (drawPosition, aimPoint, 0.1f);
 			Transform chain = ObjectPool<Transform>.instance.Get (chainEffect.transform);
 			chain.position = drawPosition;
 			chain.rotation = Quaternion.AngleAxis (angle, Vector3.forward);
@@ -1036,14 +1036,14 @@ public class PlayerController : MonoBehaviour {
 				int soulCurrency = GameManager.Instance.GetSoulsCurrencyValue (souls);
 				// Rounded currency per second of level time. For example, 300 currency in 100 s
 				// gives 3.
-				float epm = Mathf.Round (soulCurrency / time);
+				float gemsPerSecond = Mathf.Round (soulCurrency / time);
 
 				rigidbody.gravityScale = 0f;
 				// Stops and makes the player invincible while the victory screen shows.
 				ToggleStop ();
 
 				if (InternetReachabilityVerifier.Instance.status == InternetReachabilityVerifier.Status.NetVerified) {
-					GameManager.Instance.FireVictoryEvent (GameManager.Instance.CurrentLevel.ID, souls, souls == maxSouls, shieldActive, (int)time, soulCurrency, epm);
+					GameManager.Instance.FireVictoryEvent (GameManager.Instance.CurrentLevel.ID, souls, souls == maxSouls, shieldActive, (int)time, soulCurrency, gemsPerSecond);
 				}
 
 				GameUIController.instance.ShowVictoryScreen(souls, soulCurrency);
@@ -1189,9 +1189,9 @@ public class PlayerController : MonoBehaviour {
 			float time = Time.time - startTime;
 
 			int soulCurrency = GameManager.Instance.GetSoulsCurrencyValue (souls);
-			float epm = Mathf.Round (soulCurrency / time);
+			float gemsPerSecond = Mathf.Round (soulCurrency / time);
 
-			GameManager.Instance.FireDeathEvent (GameManager.Instance.CurrentLevel.ID, shieldActive, transform.position, killerName, GameManager.Instance.GetLives (), epm);
+			GameManager.Instance.FireDeathEvent (GameManager.Instance.CurrentLevel.ID, shieldActive, transform.position, killerName, GameManager.Instance.GetLives (), gemsPerSecond);
 		}
 		GameManager.Instance.ConvertSoulsToCurrency (souls);
 		GameUIController.instance.ShowDeathScreen();
@@ -1220,7 +1220,7 @@ public class PlayerController : MonoBehaviour {
 			dashVector.x -= distance;
 		}
 
-		pz = dashVector;
+		aimPoint = dashVector;
 
 		Vector2 direction = (dashVector - transform.position).normalized;
 
@@ -1231,9 +1231,9 @@ public class PlayerController : MonoBehaviour {
 
 		if (rayHit.collider != null) {
 			if (rayHit.point.x < dashVector.x) {
-				pz = new Vector3 (rayHit.point.x - colliderRadius, rayHit.point.y, 0f);
+				aimPoint = new Vector3 (rayHit.point.x - colliderRadius, rayHit.point.y, 0f);
 			} else {
-				pz = new Vector3 (rayHit.point.x + colliderRadius, rayHit.point.y, 0f);
+				aimPoint = new Vector3 (rayHit.point.x + colliderRadius, rayHit.point.y, 0f);
 			}			
 		}
 

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class click : MonoBehaviour {
 
-	private Vector3 pz;
+	private Vector3 aimPoint;
 	private bool hang = false;
 	private bool jumped = false;
 
@@ -16,9 +16,9 @@ public class click : MonoBehaviour {
 	{
 		if (Input.GetButtonDown("Fire1")){
 			
-			pz = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-			pz.z = 0;
-			Collider2D coll = Physics2D.OverlapCircle(pz, 0.5f);
+			aimPoint = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+			aimPoint.z = 0;
+			Collider2D coll = Physics2D.OverlapCircle(aimPoint, 0.5f);
 			
 			if(coll != null&&coll.name=="pole"){
 				GetComponent<Rigidbody2D>().position=coll.transform.position;
