@@ -18,7 +18,7 @@ public class BulletBehavior : MonoBehaviour {
 	void Start () {
 		// The direction is fixed at spawn; the boulder flies straight and does not follow a moving
 		// target.
-		Vector2 direction = (Vector2) (destination - transform.position).normalized;
+		Vector2 direction = (destination - transform.position).normalized;
 		GetComponent<Rigidbody2D> ().velocity = direction * speed;
 	}
 	// Disables on hit

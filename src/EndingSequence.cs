@@ -153,11 +153,11 @@ public class EndingSequence : MonoBehaviour {
 		yield return new WaitForSeconds (1.5f);
 		// FadeBatchIn is called without StartCoroutine.
 		AnimationUtils.FadeBatchIn (chainWindow, 0.5f);
-		LeanTween.move (jdHand, (Vector3)(jdHand.anchoredPosition + new Vector2(0, 150)), 0.5f);
+		LeanTween.move (jdHand, jdHand.anchoredPosition + new Vector2(0, 150), 0.5f);
 
 		yield return new WaitForSeconds (0.2f);
 		StartCoroutine(AnimationUtils.Shake(chainPanel, 2f, 0.6f, 0.6f));
-		LeanTween.move (chainPanel, (Vector3)(chainPanel.anchoredPosition + new Vector2(0, 551)), 0.5f);
+		LeanTween.move (chainPanel, chainPanel.anchoredPosition + new Vector2(0, 551), 0.5f);
 
 		yield return new WaitForSeconds (2f);
 		StartCoroutine (AnimationUtils.FadeOutIn (1f, fade, null));

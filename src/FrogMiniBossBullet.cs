@@ -78,7 +78,7 @@ public class FrogMiniBossBullet : MonoBehaviour {
 
 			// Heading comes from how far it moved last frame; the sprite keeps its rotation on
 			// frames with no movement.
-			Vector3 moveDirection = base.gameObject.transform.position - previousPos;
+			Vector3 moveDirection = gameObject.transform.position - previousPos;
 			previousPos = transform.position;
 			if (moveDirection != Vector3.zero) {
 				float angle = Mathf.Atan2(moveDirection.y, moveDirection.x) * Mathf.Rad2Deg;

@@ -53,7 +53,7 @@ public class GhostKnightHead : MonoBehaviour {
     }
 
     private IEnumerator MoveTowardsFlightPoint(int i) {
-        while (transform.position != (Vector3)flightPoints[i]) {
+        while (transform.position != flightPoints[i]) {
             // Speed scales with time scale, so movement halts while paused; the loop ends only on
             // an exact position match, which MoveTowards reaches.
             transform.position = Vector3.MoveTowards(transform.position, flightPoints[i], maxSpeed * Time.timeScale);

@@ -177,7 +177,7 @@ public class HandBoss2 : Enemy
     private double getHealth()
     {
         // Rounded to two decimals. For example, 37 of 150 health gives 0.25.
-        return System.Math.Round((double)(Health / maxHealth), 2);
+        return System.Math.Round(Health / maxHealth, 2);
     }
 
     public void SetBossHealthToUI()

@@ -12,7 +12,7 @@ public partial class ObjectPool<T> {
 	/// </summary>
 	public void Allocate (T prefab, int count) {
 		for (int i = 0; i < count; i++) {
-			T item = (T)Instantiate (prefab);
+			T item = Instantiate (prefab);
 			item.name = prefab.name;
 			Add (item);
 		}

@@ -808,7 +808,7 @@ public class PlayerController : MonoBehaviour {
 	/// </summary>
 	IEnumerator WhipPull(Vector2 direction){
 
-		Vector3 target = (Vector3)new Vector2 (aimPoint.x, aimPoint.y);
+		Vector3 target = new Vector2 (aimPoint.x, aimPoint.y);
 		pulling = true;
 		transform.position = firePosition;
 
@@ -825,7 +825,7 @@ public class PlayerController : MonoBehaviour {
 
 
 			rigidbody.velocity = Vector2.zero;
-			transform.position = (Vector3)Vector2.MoveTowards (transform.position, target, 0.25f * Time.timeScale);
+			transform.position = Vector2.MoveTowards (transform.position, target, 0.25f * Time.timeScale);
 
 			yield return null;
 		}
@@ -922,7 +922,7 @@ public class PlayerController : MonoBehaviour {
 
 		while (Vector2.Distance (drawPosition, endPosition) > 0.1f) {
 				
-			drawPosition = (Vector3)Vector2.MoveTowards (drawPosition, aimPoint, 0.1f);
+			drawPosition = Vector2.MoveTowards (drawPosition, aimPoint, 0.1f);
 			Transform chain = ObjectPool<Transform>.instance.Get (chainEffect.transform);
 			chain.position = drawPosition;
 			chain.rotation = Quaternion.AngleAxis (angle, Vector3.forward);
