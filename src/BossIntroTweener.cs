@@ -24,8 +24,7 @@ public class BossIntroTweener : MonoBehaviour {
 	{
 		// Uses real time so the banner still animates while the game is paused or slowed.
 		yield return StartCoroutine (CoroutineUtilities.WaitForRealTime (startDelay));
-		LTDescr temp =  LeanTween.move(rt,targetPath[0],speed).setIgnoreTimeScale(true);
-		temp.setEase (easeType);
+		LeanTween.move(rt,targetPath[0],speed).setIgnoreTimeScale(true).setEase (easeType);
 	}
 	IEnumerator TweenPath()
 	{

@@ -175,10 +175,9 @@ public class CinemaController : MonoBehaviour
     
     IEnumerator LookAtCrystal(GameObject obj)
     {
-        Transform temp = obj.transform;
-        camConMain.SetTarget(temp);
+        camConMain.SetTarget(obj.transform);
         camConMain.offsetX = 0;
-        camConBG.SetTarget(temp);
+        camConBG.SetTarget(obj.transform);
         // ToggleStop is called in pairs; the second call after 2.5 s gives control back.
         playerController.ToggleStop();
         yield return new WaitForSeconds(2.5f);
@@ -194,9 +193,8 @@ public class CinemaController : MonoBehaviour
     
     IEnumerator LookAtDoor(Transform obj)
     {
-        Transform temp = obj;
-        camConMain.SetTarget(temp);
-        camConBG.SetTarget(temp);
+        camConMain.SetTarget(obj);
+        camConBG.SetTarget(obj);
         playerController.ToggleStop();
         // Gravity is removed while the player is frozen and restored to 1 afterwards.
         player.GetComponent<Rigidbody2D>().gravityScale = 0;

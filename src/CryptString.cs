@@ -16,9 +16,8 @@ public class CryptString
 		ICryptoTransform encryptor = des.CreateEncryptor();
 		byte[] data = encryptor.TransformFinalBlock(bytes, 0, bytes.Length);
 		
-		string temp = System.Convert.ToBase64String(data, 0, data.Length);
 		// The ciphertext is stored as Base64 under the given key and nothing is returned.
-		PlayerPrefs.SetString(key, temp);
+		PlayerPrefs.SetString(key, System.Convert.ToBase64String(data, 0, data.Length));
 	}
 	
 	public string Decrypt(string secret, string content)
@@ -28,8 +27,7 @@ public class CryptString
 		// here or at TransformFinalBlock.
 		byte[] bytes = System.Convert.FromBase64String(content);
 		var des = new TripleDESCryptoServiceProvider();
-		byte[] aik = md5.ComputeHash(Encoding.UTF8.GetBytes(secret));
-		des.Key = aik;
+		des.Key = md5.ComputeHash(Encoding.UTF8.GetBytes(secret));
 		des.Mode = CipherMode.ECB;
 		
 		ICryptoTransform decryptor = des.CreateDecryptor();

@@ -533,8 +533,7 @@ public class GameManager
 	public int GetSoulsCurrencyValue(int souls){
 		// This needs SetCurrentLevel to have been called first, since it reads the multiplier of
 		// CurrentLevel.
-		int value = Convert.ToInt32(souls * CurrentLevel.Multiplier * json ["gameData"]["colletedSoulValue"].AsInt);
-		return value;
+		return Convert.ToInt32(souls * CurrentLevel.Multiplier * json ["gameData"]["colletedSoulValue"].AsInt);
 	}
 
 	public void ResetAdsCounter(){
@@ -617,18 +616,15 @@ public class GameManager
 		double multiplier = json ["worlds"][world]["levels"][level]["multiplier"].AsDouble;
 		string id = json ["worlds"][world]["levels"][level]["id"].Value;
 
-		LevelInfo levelInfo = new LevelInfo (clear, name, maxSouls, collectedSouls,
-		                                    time, unlocked, score, world, level, multiplier, id);
-		
-		return levelInfo;
+		return new LevelInfo (clear, name, maxSouls, collectedSouls,
+		                      time, unlocked, score, world, level, multiplier, id);
 	}
 
 	//saves the whole game manager json to the player prefs file
 	private void SaveGameManager(){
 		// The whole JSON tree is serialized on every save. Values changed without a save, such as
 		// the interstitial counter, are written at the next save.
-		string str = json.ToString ();
-		PlayerPrefs.SetString (dataKey, str);
+		PlayerPrefs.SetString (dataKey, json.ToString ());
 	}
 
 	//used to pause the game when the level is starting or when player has pressed the pause button in game

@@ -540,7 +540,7 @@ public class HandBoss2 : Enemy
                 }
                 while (currentSector == previousSector);
 
-                GameObject temp = Instantiate(IceBullet, currentSectors[currentSector].transform.position, Quaternion.identity) as GameObject;
+                Instantiate(IceBullet, currentSectors[currentSector].transform.position, Quaternion.identity);
                 previousSector = currentSector;
             }
             yield return new WaitForSeconds(3f);

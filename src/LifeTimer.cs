@@ -87,12 +87,11 @@ public class LifeTimer : MonoBehaviour {
 			totalElapsed = totalElapsed + timeCount;
 
 			do{
-				double temp = totalElapsed;
-				if(temp < limitTime){
-					timeCount = Mathf.Abs((float) temp);
+				if(totalElapsed < limitTime){
+					timeCount = Mathf.Abs((float) totalElapsed);
 					overLimit = false;
 				} else {
-					totalElapsed = temp - limitTime;
+					totalElapsed = totalElapsed - limitTime;
 				}
 			}
 			while (overLimit);

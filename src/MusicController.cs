@@ -19,8 +19,7 @@ public class MusicController : MonoBehaviour {
 	/// scene gets a random level track.
 	/// </summary>
 	void Start() {
-		int i = Application.loadedLevel;
-		switch(i) {
+		switch(Application.loadedLevel) {
 			case 0:
 				audio.clip = menuMusic;
 				break;

@@ -41,8 +41,7 @@ public class TweenOnPlay : MonoBehaviour
     // TWEEN TYPES
     private void TweenColor()
     {
-        LTDescr tweenColor = LeanTween.value(this.gameObject, UpdateImageColor, startColor, targetColor, time).setEase(LeanTweenType.easeInCirc);
-        tweenColor.setIgnoreTimeScale(ignoreTimeScale);
+        LeanTween.value(this.gameObject, UpdateImageColor, startColor, targetColor, time).setEase(LeanTweenType.easeInCirc).setIgnoreTimeScale(ignoreTimeScale);
     }
 
     private void UpdateImageColor(Color val)
