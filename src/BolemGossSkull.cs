@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections;
-// Bolem Gos Skul behaviour 
+// Bolem Goss Skull behaviour
 public class BolemGossSkull : MonoBehaviour
 {
 	// Boss's attributes, also its body
