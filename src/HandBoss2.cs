@@ -471,7 +471,7 @@ public class HandBoss2 : Enemy
         anim.SetBool("Fisting", true);
         PlayBloodParticles(true);
         // fistOnWall is written by Update while dropRocksMove is set, so the fist climbs until
-        // groundCheck touches whatWhatIsGround.
+        // groundCheck touches whatIsGround.
         while (!fistOnWall)
         {
             transform.Translate(0f, FistSpeed * Time.deltaTime * Time.timeScale, 0f);
